@@ -1,0 +1,7 @@
+namespace FacebookDiscovery.Facebook
+{
+    /// <summary>
+    /// For events that need no data.
+    /// </summary>
+    public delegate void ParameterlessEventHandler();
+}

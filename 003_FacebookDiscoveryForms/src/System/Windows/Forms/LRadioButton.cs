@@ -1,0 +1,256 @@
+using System;
+using System.Windows.Forms;
+
+namespace System.Windows.Forms
+{
+    /// <summary>
+    /// Caption comes from the language table keyed by Name, falling back to the text set in code.
+    /// </summary>
+    public class LCheckBox : CheckBox
+    {
+        string _defaultText;
+        public new string Text
+        {
+            get
+            {
+                return base.Text;
+            }
+            set
+            {
+                // Stores the fallback before translation so a missing entry does not leave a blank
+                // caption.
+                _defaultText = value;
+                base.Text = value;
+            }
+        }
+
+        public new string Name
+        {
+            get
+            {
+                return base.Name;
+            }
+            set
+            {
+                base.Name = value;
+                // Translation runs when Name is set, so Text should be assigned first or the
+                // lookup has no default.
+                this._updateText();
+            }
+        }
+
+        void _updateText()
+        {
+            string result = FacebookDiscovery.Forms.Language.T("Lang", this.Name, this._defaultText);
+            // An empty lookup leaves the current caption unchanged here, unlike LLabel and
+            // LRadioButton which restore the default.
+            if (!string.IsNullOrEmpty(result))
+            {
+                base.Text = result;
+            }
+        }
+
+        public LCheckBox()
+        {
+            this.ParentChanged += new EventHandler(LCheckBox_ParentChanged);
+            // The static event holds a reference to every instance, keeping disposed controls
+            // alive and updating them on each language change.
+            FacebookDiscovery.Forms.Language.LanguageChanged += new EventHandler(Language_LanguageChanged);
+        }
+
+        void Language_LanguageChanged(object sender, EventArgs e)
+        {
+            this._updateText();
+        }
+
+        /// <summary>
+        /// Re-translates when placed on a form, after designer code has set both Text and Name.
+        /// </summary>
+        void LCheckBox_ParentChanged(object sender, EventArgs e)
+        {
+            this._updateText();
+        }
+    }
+
+    public class LButton : Button
+    {
+        string _defaultText;
+        public new string Text
+        {
+            get
+            {
+                return base.Text;
+            }
+            set
+            {
+                _defaultText = value;
+                base.Text = value;
+            }
+        }
+
+        public new string Name
+        {
+            get
+            {
+                return base.Name;
+            }
+            set
+            {
+                base.Name = value;
+                this._updateText();
+            }
+        }
+
+        void _updateText()
+        {
+            string result = FacebookDiscovery.Forms.Language.T("Lang", this.Name, this._defaultText);
+            // Like LCheckBox, an empty lookup keeps the current caption.
+            if (!string.IsNullOrEmpty(result))
+            {
+                base.Text = result;
+            }
+        }
+
+        public LButton()
+        {
+            this.ParentChanged += new EventHandler(LCheckBox_ParentChanged);
+            FacebookDiscovery.Forms.Language.LanguageChanged += new EventHandler(Language_LanguageChanged);
+        }
+
+        void Language_LanguageChanged(object sender, EventArgs e)
+        {
+            this._updateText();
+        }
+
+        void LCheckBox_ParentChanged(object sender, EventArgs e)
+        {
+            this._updateText();
+        }
+    }
+
+    public class LLabel : Label
+    {
+        string _defaultText;
+        public new string Text
+        {
+            get
+            {
+                return base.Text;
+            }
+            set
+            {
+                base.Text = value;
+                this._defaultText = value;
+            }
+        }
+
+        public new string Name
+        {
+            get
+            {
+                return base.Name;
+            }
+            set
+            {
+                base.Name = value;
+                this._updateText();
+            }
+        }
+
+        void _updateText()
+        {
+            // An empty lookup puts the default text back, so a language switch never leaves the
+            // previous language's caption.
+            string result = FacebookDiscovery.Forms.Language.T("Lang", this.Name, this._defaultText);
+            if (!string.IsNullOrEmpty(result))
+            {
+                base.Text = result;
+            }
+            else
+            {
+                base.Text = _defaultText;
+            }
+        }
+
+        public LLabel()
+        {
+            this.ParentChanged += new EventHandler(LCheckBox_ParentChanged);
+            FacebookDiscovery.Forms.Language.LanguageChanged += new EventHandler(Language_LanguageChanged);
+        }
+
+        void Language_LanguageChanged(object sender, EventArgs e)
+        {
+            this._updateText();
+        }
+
+        void LCheckBox_ParentChanged(object sender, EventArgs e)
+        {
+            this._updateText();
+        }
+    }
+
+    public class LRadioButton : RadioButton
+    {
+        string _defaultText;
+        /// <summary>
+        /// I am now setting the default text
+        /// So if the LanguageFile does not containt it,
+        /// this textblock will not be wiped clean.
+        /// </summary>
+        public new string Text
+        {
+            get
+            {
+                return base.Text;
+            }
+            set
+            {
+                base.Text = value;
+                this._defaultText = value;
+            }
+        }
+
+        public new string Name
+        {
+            get
+            {
+                return base.Name;
+            }
+            set
+            {
+                base.Name = value;
+                this._updateText();
+            }
+        }
+
+        void _updateText()
+        {
+            // Same fallback as LLabel: the default text is restored when the table has no entry.
+            string result = FacebookDiscovery.Forms.Language.T("Lang", this.Name, this._defaultText);
+            if (!string.IsNullOrEmpty(result))
+            {
+                base.Text = result;
+            }
+            else
+            {
+                base.Text = _defaultText;
+            }
+        }
+
+        public LRadioButton()
+        {
+            this.ParentChanged += new EventHandler(LCheckBox_ParentChanged);
+            FacebookDiscovery.Forms.Language.LanguageChanged += new EventHandler(Language_LanguageChanged);
+        }
+
+        void Language_LanguageChanged(object sender, EventArgs e)
+        {
+            this._updateText();
+        }
+
+        void LCheckBox_ParentChanged(object sender, EventArgs e)
+        {
+            this._updateText();
+        }
+    }
+}
