@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 namespace FacebookDiscovery {
-    public enum CommandCategories {
-        Chatting, IM, Wall, Notes, Groups, Events, Gifts, Other
-    }
     
 
     /// <summary>

@@ -9,7 +9,6 @@ namespace FacebookDiscovery
     using System.Windows.Forms;
     using System.ComponentModel;
     
-    using FacebookDiscovery.Misc;
     using FacebookDiscovery.Facebook;
 
     #endregion

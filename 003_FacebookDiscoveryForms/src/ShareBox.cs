@@ -2,7 +2,6 @@
 
 using System.Drawing;
 using System.Drawing.Text;
-using FacebookDiscovery.Properties;
 using System;
 using System.Windows.Forms;
 

@@ -1,7 +1,6 @@
 #region
 
 using System.Drawing;
-using FacebookDiscovery.Properties;
 using System.Windows.Forms;
 
 #endregion
