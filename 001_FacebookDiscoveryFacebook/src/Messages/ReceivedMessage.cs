@@ -12,7 +12,7 @@ namespace FacebookDiscovery.Facebook.Messages
             _id = messageID;
             // The second argument is passed as true; the timestamp is read as Unix seconds through
             // Time.FromUnixTimestamp.
-            _time = Time.FromUnixTimestamp(lngUnixTime, true); ;
+            _time = Unix.Time.FromUnixTimestamp(lngUnixTime, true); ;
         }
     }
 }

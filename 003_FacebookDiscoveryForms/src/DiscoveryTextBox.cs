@@ -1,0 +1,55 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace FacebookDiscovery.Forms
+{
+    /// <summary>
+    /// TextBox that shows a grey cue banner while it is empty and has no focus.
+    /// </summary>
+    public class DiscoveryTextBox : TextBox
+    {
+        private string _cueBannerText;
+
+        public string CueBannerText
+        {
+            get { return _cueBannerText; }
+            set { _cueBannerText = value; Invalidate(); }
+        }
+
+        protected override void OnGotFocus(EventArgs e)
+        {
+            base.OnGotFocus(e);
+            Invalidate();
+        }
+
+        protected override void OnLostFocus(EventArgs e)
+        {
+            base.OnLostFocus(e);
+            Invalidate();
+        }
+
+        protected override void OnTextChanged(EventArgs e)
+        {
+            base.OnTextChanged(e);
+            Invalidate();
+        }
+
+        /// <summary>
+        /// The banner is drawn over the box after it has painted itself.
+        /// </summary>
+        protected override void WndProc(ref Message m)
+        {
+            base.WndProc(ref m);
+
+            if (m.Msg == (int)WinMsgConstants.WM_PAINT && TextLength == 0 && !Focused && !string.IsNullOrEmpty(_cueBannerText))
+            {
+                using (Graphics g = CreateGraphics())
+                {
+                    TextRenderer.DrawText(g, _cueBannerText, Font, ClientRectangle, SystemColors.GrayText, BackColor,
+                        TextFormatFlags.Left | TextFormatFlags.VerticalCenter | TextFormatFlags.SingleLine | TextFormatFlags.TextBoxControl);
+                }
+            }
+        }
+    }
+}
