@@ -60,10 +60,10 @@ namespace FacebookDiscovery.Facebook
         /// <summary>
         /// The friend list the contact belongs to, or null. PropertyChanged("FriendList") reports a change.
         /// </summary>
-        public FriendListItem FriendList
+        internal FriendListItem FriendList
         {
             get { return _friendList; }
-            internal set
+            set
             {
                 if (_friendList == value)
                 {

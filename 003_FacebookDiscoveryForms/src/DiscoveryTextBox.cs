@@ -17,6 +17,20 @@ namespace FacebookDiscovery.Forms
             set { _cueBannerText = value; Invalidate(); }
         }
 
+        /// <summary>
+        /// Setting the text it already has raises no TextChanged, as on Windows; Mono's TextBox
+        /// raises it again (for example for null on an empty box).
+        /// </summary>
+        public override string Text
+        {
+            get { return base.Text; }
+            set
+            {
+                if ((value ?? string.Empty) != base.Text)
+                    base.Text = value;
+            }
+        }
+
         protected override void OnGotFocus(EventArgs e)
         {
             base.OnGotFocus(e);

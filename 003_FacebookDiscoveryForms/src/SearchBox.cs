@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -25,20 +24,10 @@ namespace FacebookDiscovery.Forms
             Controls.Add(_textBox);
         }
 
-        [Browsable(true)]
-        [EditorBrowsable(EditorBrowsableState.Always)]
         public override string Text
         {
             get { return _textBox.Text; }
             set { _textBox.Text = value; }
-        }
-
-        [Browsable(true)]
-        [EditorBrowsable(EditorBrowsableState.Always)]
-        public new event EventHandler TextChanged
-        {
-            add { base.TextChanged += value; }
-            remove { base.TextChanged -= value; }
         }
 
         /// <summary>

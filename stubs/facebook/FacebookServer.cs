@@ -7,6 +7,7 @@ using System.IO;
 using System.Net;
 using System.Security.Cryptography;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Web.Script.Serialization;
 
@@ -162,24 +163,22 @@ namespace FacebookStub
             }
         }
 
+        /// <summary>
+        /// Splits a multipart/form-data body into form fields and files (read as Latin-1, so bytes pass unchanged).
+        /// </summary>
         private static void ReadMultipart(Call call, byte[] body, string boundary)
         {
-            byte[] separator = Encoding.ASCII.GetBytes("\r\n" + boundary);
-            int start = IndexOf(body, Encoding.ASCII.GetBytes(boundary), 0);
-            while (start >= 0)
+            Encoding latin1 = Encoding.GetEncoding(28591);
+            foreach (string part in latin1.GetString(body).Split(new[] { boundary }, StringSplitOptions.None))
             {
-                int headerStart = start + boundary.Length + 2;
-                int headerEnd = IndexOf(body, Encoding.ASCII.GetBytes("\r\n\r\n"), headerStart);
-                int end = headerEnd < 0 ? -1 : IndexOf(body, separator, headerEnd);
-                if (end < 0)
+                int split = part.IndexOf("\r\n\r\n");
+                if (split < 0 || part.Length < split + 6)
                 {
-                    return;
+                    continue;
                 }
-                string headers = Encoding.UTF8.GetString(body, headerStart, headerEnd - headerStart);
-                int nameStart = headers.IndexOf("name=\"") + 6;
-                string name = headers.Substring(nameStart, headers.IndexOf('"', nameStart) - nameStart);
-                byte[] content = new byte[end - headerEnd - 4];
-                Array.Copy(body, headerEnd + 4, content, 0, content.Length);
+                string headers = part.Substring(0, split);
+                byte[] content = latin1.GetBytes(part.Substring(split + 4, part.Length - split - 6));
+                string name = Regex.Match(headers, "name=\"([^\"]*)\"").Groups[1].Value;
                 if (headers.Contains("filename="))
                 {
                     call.Files[name] = content;
@@ -188,25 +187,7 @@ namespace FacebookStub
                 {
                     call.Form[name] = Encoding.UTF8.GetString(content);
                 }
-                start = end + 2;
             }
-        }
-
-        private static int IndexOf(byte[] data, byte[] pattern, int from)
-        {
-            for (int i = from; i <= data.Length - pattern.Length; i++)
-            {
-                int j = 0;
-                while (j < pattern.Length && data[i + j] == pattern[j])
-                {
-                    j++;
-                }
-                if (j == pattern.Length)
-                {
-                    return i;
-                }
-            }
-            return -1;
         }
 
         private void Route(Call call)
@@ -741,54 +722,34 @@ namespace FacebookStub
         }
 
         /// <summary>
-        /// A 50x50 one-colour bitmap, its colour taken from the account ID.
+        /// A 50x50 one-colour 24-bit bitmap, its colour taken from the account ID.
         /// </summary>
         private static byte[] PlainPicture(long id)
         {
-            const int size = 50, stride = 152, pixels = stride * size;
-            byte[] bmp = new byte[54 + pixels];
-            bmp[0] = (byte)'B';
-            bmp[1] = (byte)'M';
-            BitConverter.GetBytes(bmp.Length).CopyTo(bmp, 2);
-            BitConverter.GetBytes(54).CopyTo(bmp, 10);
-            BitConverter.GetBytes(40).CopyTo(bmp, 14);
-            BitConverter.GetBytes(size).CopyTo(bmp, 18);
-            BitConverter.GetBytes(size).CopyTo(bmp, 22);
-            BitConverter.GetBytes((short)1).CopyTo(bmp, 26);
-            BitConverter.GetBytes((short)24).CopyTo(bmp, 28);
-            BitConverter.GetBytes(pixels).CopyTo(bmp, 34);
-            for (int y = 0; y < size; y++)
+            byte[] bmp = new byte[54 + 152 * 50];
+            // "BM", file size, reserved, pixel offset, header size, width, height, planes and bits, compression, image size.
+            int[] header = { 0x4D42, bmp.Length, 0, 54, 40, 50, 50, 1 | 24 << 16, 0, 152 * 50 };
+            for (int i = 0; i < header.Length; i++)
             {
-                for (int x = 0; x < size; x++)
-                {
-                    int at = 54 + y * stride + x * 3;
-                    bmp[at] = (byte)(id * 53 % 200 + 40);
-                    bmp[at + 1] = (byte)(id * 97 % 200 + 40);
-                    bmp[at + 2] = (byte)(id * 31 % 200 + 40);
-                }
+                BitConverter.GetBytes(header[i]).CopyTo(bmp, i == 0 ? 0 : i * 4 - 2);
+            }
+            for (int pixel = 0; pixel < 50 * 50; pixel++)
+            {
+                int at = 54 + pixel / 50 * 152 + pixel % 50 * 3;
+                bmp[at] = (byte)(id * 53 % 200 + 40);
+                bmp[at + 1] = (byte)(id * 97 % 200 + 40);
+                bmp[at + 2] = (byte)(id * 31 % 200 + 40);
             }
             return bmp;
         }
 
+        /// <summary>
+        /// The content type of a JPEG, PNG, GIF or BMP picture, from its first bytes; null for anything else.
+        /// </summary>
         private static string ImageType(byte[] data)
         {
-            if (data.Length > 4 && data[0] == 0xFF && data[1] == 0xD8)
-            {
-                return "image/jpeg";
-            }
-            if (data.Length > 8 && data[0] == 0x89 && data[1] == (byte)'P' && data[2] == (byte)'N' && data[3] == (byte)'G')
-            {
-                return "image/png";
-            }
-            if (data.Length > 6 && data[0] == (byte)'G' && data[1] == (byte)'I' && data[2] == (byte)'F')
-            {
-                return "image/gif";
-            }
-            if (data.Length > 54 && data[0] == (byte)'B' && data[1] == (byte)'M')
-            {
-                return "image/bmp";
-            }
-            return null;
+            string head = Encoding.GetEncoding(28591).GetString(data, 0, Math.Min(8, data.Length));
+            return head.StartsWith("\u00ff\u00d8") ? "image/jpeg" : head.StartsWith("\u0089PNG") ? "image/png" : head.StartsWith("GIF8") ? "image/gif" : head.StartsWith("BM") && data.Length > 54 ? "image/bmp" : null;
         }
 
         private string NewToken()

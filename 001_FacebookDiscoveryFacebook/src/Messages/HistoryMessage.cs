@@ -1,5 +1,3 @@
-using FacebookDiscovery.Facebook.Unix;
-
 namespace FacebookDiscovery.Facebook.Messages
 {
     /// <summary>
