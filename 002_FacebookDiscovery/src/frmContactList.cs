@@ -972,7 +972,7 @@ namespace FacebookDiscovery
                 return;
             }
 
-            if (Client.LoginStatus == ELogInProgress.LoggedIn)
+            if (Client.LoginStatus == ELogInProgress.SignInComplete)
             {
                 CreateProfilePicture();
             }
@@ -1031,7 +1031,7 @@ namespace FacebookDiscovery
                 return;
             }
 
-            if (contact.Status == ContactStatus.Online || contact.Status == ContactStatus.OnlineMobile)
+            if (contact.Status == ContactStatus.Online || contact.Status == ContactStatus.Idle)
             {
                 if (contact.PreviousStatus == ContactStatus.Offline)
                 {
@@ -1043,7 +1043,7 @@ namespace FacebookDiscovery
                 }
             }
 
-            if ((contact.Status == ContactStatus.Offline) && (contact.PreviousStatus == ContactStatus.Online || contact.PreviousStatus == ContactStatus.OnlineMobile))
+            if ((contact.Status == ContactStatus.Offline) && (contact.PreviousStatus == ContactStatus.Online || contact.PreviousStatus == ContactStatus.Idle))
             {
                 if (Settings.Values.OfflineAlert)
                 {
@@ -1052,7 +1052,7 @@ namespace FacebookDiscovery
                 EventLog.Log(contact, "Signed out of Facebook chat");
             }
 
-            if (contact.Status == ContactStatus.OnlineMobile && contact.PreviousStatus == ContactStatus.Online)
+            if (contact.Status == ContactStatus.Idle && contact.PreviousStatus == ContactStatus.Online)
             {
                 if (Settings.Values.IdleAlert)
                 {
@@ -1061,7 +1061,7 @@ namespace FacebookDiscovery
                 EventLog.Log(contact, "Is now idle");
             }
 
-            if (contact.Status == ContactStatus.Online && contact.PreviousStatus == ContactStatus.OnlineMobile)
+            if (contact.Status == ContactStatus.Online && contact.PreviousStatus == ContactStatus.Idle)
             {
                 if (Settings.Values.IdleComeBackAlert)
                 {
@@ -1231,7 +1231,7 @@ namespace FacebookDiscovery
 
             switch (progress)
             {
-                case ELogInProgress.LoggedIn:
+                case ELogInProgress.SignInComplete:
                     {
                         CreateProfilePicture();
 

@@ -575,10 +575,6 @@ namespace FacebookDiscovery.IMWindows
 			switch (Client.User.Status)
 			{
 				case UserStatus.Invisible:
-				case UserStatus.Busy:
-				case UserStatus.DoNotNarb:
-				case UserStatus.OnThePhone:
-				case UserStatus.ToBeRightBack:
 					this.txtInput.Visible = false;
 					this.UnderlineButton.Visible = false;
 					this.BoldButton.Visible = false;
@@ -797,7 +793,7 @@ namespace FacebookDiscovery.IMWindows
 
 				switch (e.FailedReason)
 				{
-					case EMessageFailedReason.ContactOfflineNow:
+					case EMessageFailedReason.ContactOffline:
 						text = "The following message failed to send (contact offline):";
 						break;
 				}
@@ -921,7 +917,7 @@ namespace FacebookDiscovery.IMWindows
 		{
 			// ContextMenu.Show blocks until the menu closes, so the button keeps its pressed look
 			// exactly while the menu is open.
-			EmoticonButton.ForceConstantButtonState(Forms.Button.State.Clicked);
+			EmoticonButton.ForceConstantButtonState(Forms.Button.State.Pressed);
 			emoticonsMenu.Show(this, new Point(EmoticonButton.X, EmoticonButton.Y + EmoticonButton.Height));
 			EmoticonButton.StopForceConstantButtonState();
 		}
@@ -2324,7 +2320,7 @@ namespace FacebookDiscovery.IMWindows
 
 		private void commandMenuStrip_Opening(object sender, CancelEventArgs e)
 		{
-			CommandButton.ForceConstantButtonState(Forms.Button.State.Clicked);
+			CommandButton.ForceConstantButtonState(Forms.Button.State.Pressed);
 		}
 		private void commandMenuStrip_Closed(object sender, ToolStripDropDownClosedEventArgs e)
 		{
