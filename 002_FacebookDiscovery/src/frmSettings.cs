@@ -1150,7 +1150,7 @@ namespace FacebookDiscovery
                 {
                     FileInfo info = new FileInfo(file);
                     cbSkin.Items.Add(info.Name.Substring(0, info.Name.LastIndexOf(".")));
-                    if (Settings.Values.AlertSkin == info.Name)
+                    if (Settings.Values.AlertSkin + ".fdas" == info.Name)
                     {
                         cbSkin.SelectedIndex = cbSkin.Items.Count - 1;
                     }
