@@ -1,0 +1,113 @@
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using System.Xml.Serialization;
+using FacebookDiscovery.Facebook;
+using FacebookDiscovery.IMWindows;
+using Xunit;
+
+namespace FacebookDiscovery.Tests.Program
+{
+    /// <summary>
+    /// The contact list's jobs, with Alice (1001) in the program; her friends are Bob (1002, a plain client
+    /// here) and Carol (1003), and Dave (1004) is no friend of hers.
+    /// </summary>
+    [Collection("FacebookStandIn")]
+    public class ContactListTests : ProgramSession
+    {
+        [Fact]
+        public void RememberedUserIsSignedInAndSeesTheOnlineFriend()
+        {
+            Bob();
+
+            RunProgram("alice@example.com", "alice-pass", list =>
+            {
+                WaitForFriend(list);
+                Assert.Equal("Bob Baker", Click(list, 1, 1));
+                Assert.Null(Click(list, 1 + list._contactListView.ItemHeight, 1));
+
+                // The first list of all friends only fills the contact cache: nobody is announced.
+                Pump(() => !Cache.Contacts.ContactContainer.IsFirstTimeList, "the first friends list");
+                Assert.Equal(new long[] { 1002, 1003 }, Cache.Contacts.ContactList.Select(c => c.ID).OrderBy(id => id));
+                Assert.Empty(Application.OpenForms.OfType<frmContactListNotify>());
+            });
+        }
+
+        [Fact]
+        public void WrongPasswordIsRefusedWithTheServersReason()
+        {
+            RunProgram("alice@example.com", "not-her-password", list =>
+            {
+                Pump(() => MessageBoxes.Count > 0, "the message box");
+
+                Assert.Contains("Logging into Facebook failed", MessageBoxes.Single());
+                Assert.Contains("password you entered is incorrect", MessageBoxes.Single());
+                Assert.Null(list.Client);
+            });
+        }
+
+        [Fact]
+        public void StatusCommandsTypedInAConversationChangeWhatTheFriendSees()
+        {
+            FacebookClient bob = Bob();
+            Contact aliceAtBob = null;
+
+            RunProgram("alice@example.com", "alice-pass", list =>
+            {
+                WaitForFriend(list);
+                Click(list, 1, 2);
+                IMWindow window = IMWindowManager.Windows.Single();
+                aliceAtBob = bob.Contacts.Find(1001);
+
+                Type(window, "/idle");
+                Pump(() => aliceAtBob.Status == ContactStatus.Idle, "idle");
+                Type(window, "/invisible");
+                Pump(() => aliceAtBob.Status == ContactStatus.Offline, "invisible");
+                Type(window, "/online");
+                Pump(() => aliceAtBob.Status == ContactStatus.Online, "online again");
+
+                Assert.Empty(MessageBoxes);
+                Assert.DoesNotContain("/", History(window));
+            });
+        }
+
+        /// <summary>
+        /// Since the last sign-in Bob was added, Carol came back after being removed, an old friend (1099) was
+        /// removed, and Dave's removal was announced already.
+        /// </summary>
+        [Fact]
+        public void FriendsRemovedAndAddedSinceTheLastSignInAreAnnouncedOnce()
+        {
+            ContactCacheContainer lastTime = new ContactCacheContainer { IsFirstTimeList = false };
+            lastTime.Contacts.Add(new ContactCacheItem(1003) { Name = "Carol Cooper", HasDeleted = true, NotifyDeleted = true });
+            lastTime.Contacts.Add(new ContactCacheItem(1004) { Name = "Dave Dunn", HasDeleted = true, NotifyDeleted = true });
+            lastTime.Contacts.Add(new ContactCacheItem(1099) { Name = "Old Friend" });
+
+            RunProgram("alice@example.com", "alice-pass", list =>
+            {
+                Pump(() => Application.OpenForms.OfType<frmContactListNotify>().Count() >= 3, "the announcements");
+
+                Assert.Equal(3, Application.OpenForms.OfType<frmContactListNotify>().Count());
+                ContactCacheItem bob = Cache.Contacts.GetContactCacheItem(1002), carol = Cache.Contacts.GetContactCacheItem(1003);
+                ContactCacheItem dave = Cache.Contacts.GetContactCacheItem(1004), old = Cache.Contacts.GetContactCacheItem(1099);
+                Assert.True(bob.IsNew && bob.NotifyNew && bob.Name == "Bob Baker");
+                Assert.True(carol.IsNew && carol.NotifyNew && !carol.HasDeleted && !carol.NotifyDeleted);
+                Assert.True(old.HasDeleted && old.NotifyDeleted);
+                Assert.True(dave.HasDeleted && dave.NotifyDeleted);
+                using (StreamReader saved = new StreamReader(Cache.Path + "\\1001.Contacts"))
+                {
+                    ContactCacheContainer stored = (ContactCacheContainer)new XmlSerializer(typeof(ContactCacheContainer)).Deserialize(saved);
+                    Assert.True(stored.Contacts.Single(c => c.ID == 1003).NotifyNew);
+                    Assert.True(stored.Contacts.Single(c => c.ID == 1099).NotifyDeleted);
+                }
+            }, () =>
+            {
+                Settings.Values.NotifyNew = true;
+                using (StreamWriter file = new StreamWriter(Cache.Path + "\\1001.Contacts"))
+                {
+                    new XmlSerializer(typeof(ContactCacheContainer)).Serialize(file, lastTime);
+                }
+            });
+        }
+    }
+}

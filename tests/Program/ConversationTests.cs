@@ -1,0 +1,89 @@
+using System.Linq;
+using FacebookDiscovery.Facebook;
+using FacebookDiscovery.Facebook.Messages;
+using FacebookDiscovery.IMWindows;
+using Xunit;
+
+namespace FacebookDiscovery.Tests.Program
+{
+    /// <summary>
+    /// Conversations through IMWindowManager, between Alice (1001) in the program and Bob (1002) as a plain client.
+    /// </summary>
+    [Collection("FacebookStandIn")]
+    public class ConversationTests : ProgramSession
+    {
+        [Fact]
+        public void ConversationOpenedFromTheListSendsAndReceives()
+        {
+            FacebookClient bob = Bob();
+            FacebookChatMessage atBob = null;
+            bob.Messages.MessageReceived += (m, e) => atBob = m;
+
+            RunProgram("alice@example.com", "alice-pass", list =>
+            {
+                WaitForFriend(list);
+                Click(list, 1, 2);
+                IMWindow window = IMWindowManager.Windows.Single();
+                Assert.True(window.Visible);
+                Assert.Equal(1002, window.Contact.ID);
+
+                Type(window, "Hello Bob");
+                Pump(() => atBob != null, "the message at Bob");
+                new SendMessage(1001, 1002, "Hi Alice", new long[0]).Send(bob);
+                Pump(() => History(window).Contains("Hi Alice"), "the reply");
+
+                Assert.Equal("Hello Bob", atBob.Text);
+                Assert.Contains("Hello Bob", History(window));
+                Assert.Same(window, IMWindowManager.Windows.Single());
+            });
+        }
+
+        /// <summary>
+        /// The window is made without taking the focus, flashes and plays its sound through the Win32 stand-in
+        /// (whose ShowWindow only reports success); the received count is the handler's last step. Opening the
+        /// conversation from the list then shows that same window.
+        /// </summary>
+        [Fact]
+        public void MessageWithNoConversationOpenOpensOne()
+        {
+            FacebookClient bob = Bob();
+
+            RunProgram("alice@example.com", "alice-pass", list =>
+            {
+                WaitForFriend(list);
+                new SendMessage(1001, 1002, "Are you there?", new long[0]).Send(bob);
+                Pump(() => Cache.Contacts.GetContactCacheItem(1002).MessagesReceived == 1, "the message handled");
+
+                IMWindow window = IMWindowManager.Windows.Single();
+                Assert.Equal(1002, window.Contact.ID);
+                Assert.Contains("Are you there?", History(window));
+                Click(list, 1, 2);
+                Assert.Same(window, IMWindowManager.Windows.Single());
+                Assert.True(window.Visible);
+            });
+        }
+
+        [Fact]
+        public void SlashStartsACommandUnlessDoubled()
+        {
+            FacebookClient bob = Bob();
+            FacebookChatMessage atBob = null;
+            bob.Messages.MessageReceived += (m, e) => atBob = m;
+
+            RunProgram("alice@example.com", "alice-pass", list =>
+            {
+                WaitForFriend(list);
+                Click(list, 1, 2);
+                IMWindow window = IMWindowManager.Windows.Single();
+
+                Type(window, "/nosuch thing");
+                Pump(() => MessageBoxes.Count == 1, "the message box");
+                Type(window, "//nosuch thing");
+                Pump(() => atBob != null, "the message at Bob");
+
+                Assert.Contains("nosuch is not a known command", MessageBoxes.Single());
+                Assert.Equal("/nosuch thing", atBob.Text);
+            });
+        }
+    }
+}

@@ -1,0 +1,40 @@
+using System;
+using System.Drawing;
+using Xunit;
+
+namespace FacebookDiscovery.Tests.Program
+{
+    [Collection("FacebookStandIn")]
+    public class SettingsTests : ProgramSession
+    {
+        [Fact]
+        public void SavedSettingsLoadBack()
+        {
+            OnProgramThread(() =>
+            {
+                SettingsValues saved = new SettingsValues { UserEmail = "alice@example.com", MessageSound = false, ContactImageSize = 3, AlertSkin = "Night" };
+                saved.DrawColor = Color.FromArgb(10, 20, 30);
+                saved.LastCacheClear = new DateTime(2020, 1, 2, 3, 4, 5);
+                saved.WindowPositionData.Add(new WindowPositionDataCache { Name = "ContactList", Location = new Point(5, 6), Width = 300 });
+                Settings.Values = saved;
+                Settings.Save();
+                Settings.Values = new SettingsValues();
+
+                Settings.Load();
+
+                SettingsValues loaded = Settings.Values;
+                Assert.NotSame(saved, loaded);
+                Assert.Equal("alice@example.com", loaded.UserEmail);
+                Assert.False(loaded.MessageSound);
+                Assert.Equal(3, loaded.ContactImageSize);
+                Assert.Equal("Night", loaded.AlertSkin);
+                Assert.Equal(Color.FromArgb(10, 20, 30), loaded.DrawColor);
+                Assert.Equal(new DateTime(2020, 1, 2, 3, 4, 5), loaded.LastCacheClear);
+                WindowPositionDataCache position = Assert.Single(loaded.WindowPositionData);
+                Assert.Equal(new Point(5, 6), position.Location);
+                Assert.Equal(300, position.Width);
+                Assert.Null(position.Height);
+            });
+        }
+    }
+}
