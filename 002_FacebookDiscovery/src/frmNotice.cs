@@ -7,7 +7,7 @@ using FacebookDiscovery.Forms;
 namespace FacebookDiscovery
 {
 	/// <summary>
-	/// A one-time notice: a heading, a line of text and an Ok button that closes it. frmTray,
+	/// A notice: a heading, a line of text and an Ok button that closes it. frmTray, frmUpdate,
 	/// frmAlertMode and frmAbout are notices.
 	/// </summary>
 	public class frmNotice : Window
@@ -18,7 +18,7 @@ namespace FacebookDiscovery
 
 		private Label label2;
 
-		private System.Windows.Forms.Button okButton;
+		protected System.Windows.Forms.Button okButton;
 
 		protected override void Dispose(bool disposing)
 		{
