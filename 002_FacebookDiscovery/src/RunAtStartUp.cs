@@ -31,7 +31,7 @@ namespace FacebookDiscovery
 			RegistryKey Key = null;
 			try
 			{
-				Key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", true);
+				Key = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run");
 				if (Start)
 				{
 					if (Key.GetValue("FacebookDiscovery") == null)
@@ -60,7 +60,7 @@ namespace FacebookDiscovery
 			RegistryKey Key = null;
 			try
 			{
-				Key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", true);
+				Key = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run");
 				// Only a string value counts as enabled; a value of another type reads as off.
 				if (Key.GetValue("FacebookDiscovery") is string)
 				{

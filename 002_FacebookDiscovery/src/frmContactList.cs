@@ -36,6 +36,9 @@ namespace FacebookDiscovery
             // (txtEmail, txtPassword, cbRememberMe and others) into the frames.
             InitializeComponent();
             _loadControls();
+            // Resize lays out the frames, so it is handled only once they exist: font scaling at
+            // the end of InitializeComponent already resizes the form.
+            Resize += new System.EventHandler(Main_Resize);
             _registerCommands();
 
             //Window
@@ -2337,7 +2340,6 @@ namespace FacebookDiscovery
             Activated += new System.EventHandler(frmContactList_Activated);
             Load += new System.EventHandler(frmContactList_Load);
             Click += new System.EventHandler(frmContactList_Click);
-            Resize += new System.EventHandler(Main_Resize);
             cmenuTrayMenu.ResumeLayout(false);
             contactListContextMenu.ResumeLayout(false);
             notificationsMenuStrip.ResumeLayout(false);

@@ -193,15 +193,6 @@ namespace FacebookDiscovery.Forms
             }
         }
 
-        /// <summary>
-        /// A skinned window is laid out in pixels by its own code, so it keeps the size it was given;
-        /// font scaling (which Mono applies at the end of InitializeComponent) would resize it before
-        /// its controls exist.
-        /// </summary>
-        protected override void ScaleControl(SizeF factor, BoundsSpecified specified)
-        {
-        }
-
         protected override void OnResize(System.EventArgs e)
         {
             LayoutCaption();
