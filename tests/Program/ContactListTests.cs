@@ -18,13 +18,21 @@ namespace FacebookDiscovery.Tests.Program
         [Fact]
         public void RememberedUserIsSignedInAndSeesTheOnlineFriend()
         {
-            Bob();
+            FacebookClient bob = Bob();
 
             RunProgram("alice@example.com", "alice-pass", list =>
             {
                 WaitForFriend(list);
                 Assert.Equal("Bob Baker", Click(list, 1, 1));
-                Assert.Null(Click(list, 1 + list._contactListView.ItemHeight, 1));
+                int second = 1 + list._contactListView.ItemHeight;
+                Assert.Null(Click(list, second, 1));
+
+                // Friends signing in and out show at once, without waiting for the buddy list reload.
+                SignIn("carol@example.com", "carol-pass");
+                Pump(() => Click(list, second, 1) == "Carol Cooper", "Carol in the list");
+                bob.LogOut();
+                Pump(() => Click(list, second, 1) == null, "Bob gone from the list");
+                Assert.Equal("Carol Cooper", Click(list, 1, 1));
 
                 // The first list of all friends only fills the contact cache: nobody is announced.
                 Pump(() => !Cache.Contacts.ContactContainer.IsFirstTimeList, "the first friends list");

@@ -192,12 +192,12 @@ namespace FacebookDiscovery.Tests.Program
             return Field<RichTextBox>(window, "txtHistory").Text;
         }
 
-        private static T Field<T>(object owner, string name)
+        protected static T Field<T>(object owner, string name)
         {
             return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
         }
 
-        private static void Call(object owner, string name, params object[] args)
+        protected static void Call(object owner, string name, params object[] args)
         {
             for (Type type = owner.GetType(); type != null; type = type.BaseType)
             {
