@@ -37,6 +37,26 @@ namespace FacebookDiscovery.Tests.Facebook
         }
 
         [Fact]
+        public void CancelledSignInLeavesChatAgainWithoutAFailure()
+        {
+            FacebookClient bob = Bob();
+            Contact aliceAtBob = bob.Contacts.Find(1001);
+            List<ContactStatus> seen = new List<ContactStatus>();
+            bob.Contacts.StatusChange += c => { if (c == aliceAtBob) lock (seen) seen.Add(c.Status); };
+            FacebookClient alice = NewClient("alice@example.com", "alice-pass");
+            Exception failure = null;
+            alice.LogInFailed += ex => failure = ex ?? new Exception();
+            // Cancelled while the sign-in runs, as the window's Cancel does.
+            alice.LogInProgress += progress => { if (progress == ELogInProgress.GetAPIPermissions) alice.LogOut(); };
+
+            alice.Login();
+            WaitUntil(() => { lock (seen) return seen.Contains(ContactStatus.Offline); }, "Alice offline again at Bob");
+
+            Assert.Null(failure);
+            Assert.Equal(ContactStatus.Offline, aliceAtBob.Status);
+        }
+
+        [Fact]
         public void BuddyListHoldsTheOnlineFriendAndAllFriendsLoad()
         {
             Bob();
