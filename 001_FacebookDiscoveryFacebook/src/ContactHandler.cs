@@ -23,6 +23,8 @@ namespace FacebookDiscovery.Facebook
         private readonly Dictionary<long, Contact> _contacts = new Dictionary<long, Contact>();
         private readonly object _sync = new object();
         private volatile List<Contact> _contactList = new List<Contact>();
+        // The friend list of each member, from the last buddy list reload.
+        private Dictionary<long, FriendListItem> _members = new Dictionary<long, FriendListItem>();
 
         /// <summary>
         /// Raised once per contact whose presence changed.
@@ -51,7 +53,7 @@ namespace FacebookDiscovery.Facebook
         }
 
         /// <summary>
-        /// Returns the one Contact of id, creating it when it is not known yet. Never null.
+        /// Returns the one Contact of id, creating it, in its friend list of the last reload, when it is not known yet. Never null.
         /// </summary>
         public Contact Find(long id)
         {
@@ -61,6 +63,9 @@ namespace FacebookDiscovery.Facebook
                 if (!_contacts.TryGetValue(id, out contact))
                 {
                     contact = new Contact(_client, id);
+                    FriendListItem friendList;
+                    _members.TryGetValue(id, out friendList);
+                    contact.FriendList = friendList;
                     _contacts.Add(id, contact);
                 }
                 return contact;
@@ -110,6 +115,7 @@ namespace FacebookDiscovery.Facebook
                 _contactList = list;
                 lock (_contacts)
                 {
+                    _members = members;
                     foreach (Contact contact in _contacts.Values)
                     {
                         FriendListItem friendList;

@@ -41,6 +41,29 @@ namespace FacebookDiscovery.Tests.Program
             });
         }
 
+        /// <summary>
+        /// Bob, in Alice's list "Close friends" at the stand-in, signs in after her, and she moves him to "Work"
+        /// from his row's menu.
+        /// </summary>
+        [Fact]
+        public void MoveToPutsTheFriendInTheChosenListAtTheStandIn()
+        {
+            RunProgram("alice@example.com", "alice-pass", list =>
+            {
+                Pump(() => list.Client != null && list.Client.LoginStatus == ELogInProgress.SignInComplete, "the sign-in");
+                Bob();
+                WaitForFriend(list);
+                Call(list._contactListView, "OnMouseDown", new MouseEventArgs(MouseButtons.Right, 1, 5, 1, 0));
+                ToolStripItemCollection lists = Field<ToolStripMenuItem>(list, "moveToMenuItem").DropDownItems;
+                Assert.True(((ToolStripMenuItem)lists[0]).Checked && lists[0].Text == "Close friends");
+                lists[1].PerformClick();
+                Field<ContextMenuStrip>(list, "contactListContextMenu").Close();
+
+                Contact bob = list.Client.Contacts.Find(1002);
+                Pump(() => { list.Client.Contacts.Reload(); return bob.FriendList.Name == "Work"; }, "Bob in Work at the stand-in");
+            });
+        }
+
         [Fact]
         public void WrongPasswordIsRefusedWithTheServersReason()
         {

@@ -145,7 +145,7 @@ namespace FacebookDiscovery.Forms.ContactListView
 
         public FriendListItem List
         {
-            get { return null; }
+            get { return _contact == null ? null : _contact.FriendList; }
             set { }
         }
     }
