@@ -91,6 +91,8 @@ namespace FacebookDiscovery
 			// Resize, and that handler moves _viewProfileButton.
 			_loadControls();
 			InitializeComponent();
+			// Font scaling at the end of InitializeComponent moves the list after Resize laid it out.
+			frmContactListManager_Resize(this, EventArgs.Empty);
 			TitleVisible = true;
 			base.InnerFrame = false;
 			PositionRemember.CenterForm(this);
