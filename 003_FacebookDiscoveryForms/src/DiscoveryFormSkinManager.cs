@@ -14,7 +14,8 @@ namespace FacebookDiscovery.Forms {
 		public static void AddForm(Window f) {
 			Forms.Add(f);
 			f.FormClosed += new System.Windows.Forms.FormClosedEventHandler(f_FormClosed);
-			f.BackColor = DrawColor;
+			if (!f.OverrideDrawColor)
+				f.BackColor = DrawColor;
 		}
 
 		public static Color DrawColor {

@@ -50,8 +50,6 @@ namespace FacebookDiscovery.Forms
             _maxButton.Click += delegate { ToggleMaximized(); };
             _closeButton = new Button(this, Skin.CloseButton);
             _closeButton.Click += delegate { Close(); };
-
-            DiscoveryFormSkinManager.AddForm(this);
         }
 
         /// <summary>
@@ -191,6 +189,16 @@ namespace FacebookDiscovery.Forms
                 b.X = x;
                 b.Y = 0;
             }
+        }
+
+        /// <summary>
+        /// Registers the window with DiscoveryFormSkinManager only now, so the skin colour outlasts
+        /// the back colour a subclass's designer code sets.
+        /// </summary>
+        protected override void OnLoad(System.EventArgs e)
+        {
+            DiscoveryFormSkinManager.AddForm(this);
+            base.OnLoad(e);
         }
 
         protected override void OnResize(System.EventArgs e)

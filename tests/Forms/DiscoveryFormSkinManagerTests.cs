@@ -40,6 +40,9 @@ namespace FacebookDiscovery.Tests.Forms
             {
                 own.OverrideDrawColor = true;
                 own.BackColor = Color.FromArgb(25, 25, 25);
+                // Windows join the manager when they load.
+                plain.Show();
+                own.Show();
 
                 DiscoveryFormSkinManager.DrawColor = Color.FromArgb(10, 120, 60);
 
