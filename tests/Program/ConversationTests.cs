@@ -63,6 +63,41 @@ namespace FacebookDiscovery.Tests.Program
             });
         }
 
+        /// <summary>
+        /// History loaded into a window with no live text yet (opened from the list), then into one that already shows
+        /// the message that opened it (whose live text is put back after the history).
+        /// </summary>
+        [Fact]
+        public void LiveMessagesFollowTheLoadedHistory()
+        {
+            FacebookClient bob = Bob();
+            FacebookChatMessage atBob = null;
+            bob.Messages.MessageReceived += (m, e) => atBob = m;
+
+            RunProgram("alice@example.com", "alice-pass", list =>
+            {
+                WaitForFriend(list);
+                Click(list, 1, 2);
+                Type(IMWindowManager.Windows.Single(), "before");
+                Pump(() => atBob != null, "the message at Bob");
+                IMWindowManager.Windows.Single().Close();
+                Click(list, 1, 2);
+                IMWindow window = IMWindowManager.Windows.Single();
+                Pump(() => History(window).Contains("before"), "the history");
+                new SendMessage(1001, 1002, "after", new long[0]).Send(bob);
+                Pump(() => History(window).Contains("after"), "the live message");
+                Assert.Matches(@"^Alice \([^)]*\)\nbefore\nBob \([^)]*\)\nafter$", History(window));
+
+                window.Close();
+                new SendMessage(1001, 1002, "again", new long[0]).Send(bob);
+                Pump(() => IMWindowManager.Windows.Count == 1 && History(IMWindowManager.Windows[0]).Contains("after"), "the history in the new window");
+                window = IMWindowManager.Windows[0];
+                new SendMessage(1001, 1002, "last", new long[0]).Send(bob);
+                Pump(() => History(window).Contains("last"), "the last message");
+                Assert.Matches(@"\nafter\nBob \([^)]*\)\nagain\nlast$", History(window));
+            });
+        }
+
         [Fact]
         public void SlashStartsACommandUnlessDoubled()
         {

@@ -309,9 +309,11 @@ namespace FacebookDiscovery.IMWindows
 			// Called once now because Resize does not fire until the size changes.
 			IMWindow_Resize(this, new EventArgs());
 
-			// Request an AlreadyAddedHistory
+			// Request an AlreadyAddedHistory. The reply comes on a worker thread: the handle is made
+			// first, so that InvokeRequired brings it to this window's thread.
 			if (Settings.Values.MessageHistory)
 			{
+				CreateHandle();
 				Client.Messages.GetMessageHistoryAsync(Contact);
 			}
 
@@ -637,8 +639,8 @@ namespace FacebookDiscovery.IMWindows
 			}
 
 			// The live text is saved as RTF and re-appended after the history, so history always
-			// precedes the messages received while it was loading. A newline separator is added
-			// only when there was live text.
+			// precedes the messages received while it was loading. It is re-appended, after a
+			// newline separator, only when there was live text.
 			txtHistory.SelectAll();
 			string existingRTF = txtHistory.SelectedRtf;
 			bool reappend = (txtHistory.SelectedText.Length > 0);
@@ -655,10 +657,15 @@ namespace FacebookDiscovery.IMWindows
 			if (reappend)
 			{
 				txtHistory.AppendText("\n");
+				txtHistory.Select(txtHistory.TextLength, 0);
+				txtHistory.SelectedRtf = existingRTF;
+				// Mono's RTF ends in a paragraph mark; the live text itself never ends in one.
+				if (txtHistory.Text.EndsWith("\n"))
+				{
+					txtHistory.Select(txtHistory.TextLength - 1, 1);
+					txtHistory.SelectedText = string.Empty;
+				}
 			}
-
-			txtHistory.Select(txtHistory.TextLength, 0);
-			txtHistory.SelectedRtf = existingRTF;
 
 			txtHistory.EndUpdate();
 
