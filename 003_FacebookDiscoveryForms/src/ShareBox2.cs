@@ -218,19 +218,27 @@ namespace FacebookDiscovery.Forms {
 			base.OnResize(eventargs);
 		}
 
+		protected override void OnHandleCreated(EventArgs e) {
+			base.OnHandleCreated(e);
+			SetRound();
+		}
+
 		/// <summary>
 		/// The previous region is deleted before a new one is made. After a successful SetWindowRgn
 		/// call, the system owns the region, so deleting it afterwards is not done in the normal
 		/// flow.
 		/// </summary>
 		private void SetRound() {
+			// Before the handle exists there is no window to clip: OnHandleCreated applies the
+			// region. Forcing the handle here, before ShareBox gives the panel its parent, would
+			// make a window that Mono never moves into the form.
+			if (!IsHandleCreated)
+				return;
 			if (_region != IntPtr.Zero) {
 				DeleteObject(_region);
 				_region = IntPtr.Zero;
 			}
 			_region = CreateRoundRectRgn(0, 0, ClientRectangle.Width, ClientRectangle.Height, 4, 4);
-			// Reading Handle forces the window handle to be created, which is why this works from
-			// the constructor.
 			SetWindowRgn(Handle, _region, false);
 		}
 
@@ -289,14 +297,15 @@ namespace FacebookDiscovery.Forms {
 		}
 
 		/// <summary>
-		/// The box is placed over the given ShareBox and made one pixel wider so it covers that
-		/// control's edge.
+		/// The box is placed over the given ShareBox, in front of the window's other controls, and
+		/// made one pixel wider so it covers that control's edge.
 		/// </summary>
 		internal void Expand(ShareBox shareBox) {
 			Left = shareBox.X;
 			Top = shareBox.Y;
 			Width = shareBox.Width + 1;
 			Expanded = true;
+			BringToFront();
 			shareTextBox.Focus();
 		}
 	}

@@ -1,8 +1,11 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 using FacebookDiscovery.Facebook;
+using FacebookDiscovery.Forms;
 using FacebookDiscovery.IMWindows;
 using Xunit;
 
@@ -61,6 +64,33 @@ namespace FacebookDiscovery.Tests.Program
 
                 Contact bob = list.Client.Contacts.Find(1002);
                 Pump(() => { list.Client.Contacts.Reload(); return bob.FriendList.Name == "Work"; }, "Bob in Work at the stand-in");
+            });
+        }
+
+        [Fact]
+        public void SharedTextReachesFriendsAndAnEmptyShareIsIgnored()
+        {
+            FacebookClient bob = Bob();
+            List<string> atBob = new List<string>();
+            bob.Notifications.NewNotificationReceived += n => { lock (atBob) atBob.Add(n.title_text); };
+
+            RunProgram("alice@example.com", "alice-pass", list =>
+            {
+                WaitForFriend(list);
+                ShareBox box = Field<ShareBox>(list, "_shareBox");
+                ShareBox2 editor = Field<ShareBox2>(box, "expandedShareBox");
+                box.OnClick(new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0));
+                Assert.True(editor.Visible);
+
+                Field<TextBox>(editor, "shareTextBox").Text = "  ";
+                Call(editor, "shareLabel_Click", editor, EventArgs.Empty);
+                box.OnClick(new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0));
+                Field<TextBox>(editor, "shareTextBox").Text = "Lunch at noon?";
+                Call(editor, "shareLabel_Click", editor, EventArgs.Empty);
+
+                Pump(() => { lock (atBob) return atBob.Count > 0; }, "the notification at Bob");
+                Assert.Equal("Alice Archer posted: Lunch at noon?", atBob.Single());
+                Assert.Equal("Lunch at noon?", box.WhatsOnMindOverride);
             });
         }
 
