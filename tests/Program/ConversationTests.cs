@@ -29,11 +29,17 @@ namespace FacebookDiscovery.Tests.Program
 
                 Type(window, "Hello Bob");
                 Pump(() => atBob != null, "the message at Bob");
-                new SendMessage(1001, 1002, "Hi Alice", new long[0]).Send(bob);
+                new SendMessage(1001, 1002, "Hi Alice :)", new long[0]).Send(bob);
                 Pump(() => History(window).Contains("Hi Alice"), "the reply");
+                // Emoticons become pictures unless the setting turns them off.
+                Settings.Values.AllowEmoticons = false;
+                new SendMessage(1001, 1002, "Bye :)", new long[0]).Send(bob);
+                Pump(() => History(window).Contains("Bye"), "the second reply");
 
                 Assert.Equal("Hello Bob", atBob.Text);
                 Assert.Contains("Hello Bob", History(window));
+                Assert.DoesNotContain("Hi Alice :)", History(window));
+                Assert.Contains("Bye :)", History(window));
                 Assert.Same(window, IMWindowManager.Windows.Single());
             });
         }

@@ -1550,7 +1550,10 @@ namespace FacebookDiscovery.IMWindows
 			// Indents the message paragraph under its name header.
 			txtHistory.SelectionIndent = 8;
 
-			ParseEmoticons(txtHistory, start);
+			if (Settings.Values.AllowEmoticons)
+			{
+				ParseEmoticons(txtHistory, start);
+			}
 			// Emoticons are replaced before bold and underline so that the '*' in ":-*" and the
 			// '_' in "^_^" or "-_-" become part of an image and are not read as markup.
 			ParseBold(txtHistory, start);
