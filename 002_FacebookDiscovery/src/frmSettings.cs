@@ -1269,6 +1269,13 @@ namespace FacebookDiscovery
             // TryParse writes 0 when the text fails to parse, so an empty box or a number too
             // large for int stores 0 days.
             int.TryParse(CacheClear.Text, out Settings.Values.CacheClear);
+
+            if (cbLanguage.SelectedItem != null)
+            {
+                // Puts back the extension removed at load, e.g. "English" becomes "English.ini".
+                Language.File = cbLanguage.SelectedItem.ToString() + ".ini";
+                Settings.Values.Language = Language.File;
+            }
             Settings.Save();
             // These calls apply the new values to open windows, after every Settings.Values field
             // above has been assigned.
@@ -1281,13 +1288,6 @@ namespace FacebookDiscovery
             frmContactList.CurrentWindow._contactListView.ShowFirstNameOnly = Settings.Values.ContactListFirstNameOnly;
             frmContactList.CurrentWindow._contactListView.ShowStatusMessages = Settings.Values.ShowStatusMessages;
             frmContactList.CurrentWindow.UpdateSearchBoxVisibility(true);
-
-            if (cbLanguage.SelectedItem != null)
-            {
-                // Puts back the extension removed at load, e.g. "English" becomes "English.ini".
-                Language.File = cbLanguage.SelectedItem.ToString() + ".ini";
-                Settings.Values.Language = Language.File;
-            }
         }
 
         private void _saveAlertSound()

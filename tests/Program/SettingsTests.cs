@@ -1,5 +1,8 @@
 using System;
 using System.Drawing;
+using System.IO;
+using System.Windows.Forms;
+using FacebookDiscovery.Forms;
 using Xunit;
 
 namespace FacebookDiscovery.Tests.Program
@@ -35,6 +38,36 @@ namespace FacebookDiscovery.Tests.Program
                 Assert.Equal(300, position.Width);
                 Assert.Null(position.Height);
             });
+        }
+
+        /// <summary>
+        /// A second language beside English.ini, chosen in the settings window, is saved, and the settings
+        /// window's own check boxes then read in it.
+        /// </summary>
+        [Fact]
+        public void ChosenLanguageIsSavedAndTranslatesTheSettingsWindow()
+        {
+            string other = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Languages", "Testish.ini");
+            File.WriteAllText(other, "[Lang]\r\ncbAllowEmoticons=Smileys\r\n");
+            try
+            {
+                RunProgram("alice@example.com", "alice-pass", list =>
+                {
+                    frmSettings settings = WindowManager.ShowSettings();
+                    Field<LComboBox>(settings, "cbLanguage").SelectedItem = "Testish";
+                    Call(settings, "btnOk_Click", settings, EventArgs.Empty);
+
+                    Settings.Load();
+                    Assert.Equal("Testish.ini", Settings.Values.Language);
+                    settings = WindowManager.ShowSettings();
+                    Assert.Equal("Smileys", Field<LCheckBox>(settings, "cbAllowEmoticons").Text);
+                    settings.Close();
+                });
+            }
+            finally
+            {
+                File.Delete(other);
+            }
         }
     }
 }

@@ -18,9 +18,10 @@ namespace System.Windows.Forms
             set
             {
                 // Stores the fallback before translation so a missing entry does not leave a blank
-                // caption.
+                // caption, then translates, so a Name set earlier keeps its translation.
                 _defaultText = value;
                 base.Text = value;
+                this._updateText();
             }
         }
 
@@ -33,8 +34,8 @@ namespace System.Windows.Forms
             set
             {
                 base.Name = value;
-                // Translation runs when Name is set, so Text should be assigned first or the
-                // lookup has no default.
+                // Translation runs when Name or Text is set, so they may be assigned in either
+                // order.
                 this._updateText();
             }
         }
@@ -85,6 +86,7 @@ namespace System.Windows.Forms
             {
                 _defaultText = value;
                 base.Text = value;
+                this._updateText();
             }
         }
 
@@ -141,6 +143,7 @@ namespace System.Windows.Forms
             {
                 base.Text = value;
                 this._defaultText = value;
+                this._updateText();
             }
         }
 
@@ -207,6 +210,7 @@ namespace System.Windows.Forms
             {
                 base.Text = value;
                 this._defaultText = value;
+                this._updateText();
             }
         }
 
