@@ -1,5 +1,6 @@
 using System;
 using System.Configuration;
+using System.Diagnostics;
 using System.IO;
 using System.Windows.Forms;
 using FacebookDiscovery.Facebook;
@@ -26,6 +27,16 @@ namespace FacebookDiscovery
 
             Cache.EnsurePath();
             Settings.Load();
+
+            // An update downloaded during the last run starts in place of the program.
+            if (Settings.Values.UpdateFileNextRun && File.Exists(Settings.Values.UpdateFilePath))
+            {
+                Settings.Values.UpdateFileNextRun = false;
+                Settings.Save();
+                Process.Start(Settings.Values.UpdateFilePath);
+                return;
+            }
+
             RunAtStartUp.Ensure();
 
             Language.Directory = Path.Combine(Application.StartupPath, "Languages");

@@ -103,6 +103,7 @@ namespace FacebookDiscovery
 
         static void updateDownloader_DownloadFileCompleted(object sender, System.ComponentModel.AsyncCompletedEventArgs e)
         {
+            if (e.Error != null || e.Cancelled) return;
             Settings.Values.UpdateFileNextRun = true;
             Settings.Save();
         }

@@ -1,6 +1,9 @@
 using System;
+using System.Diagnostics;
 using System.Drawing;
 using System.IO;
+using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using FacebookDiscovery.Forms;
 using Xunit;
@@ -68,6 +71,38 @@ namespace FacebookDiscovery.Tests.Program
             {
                 File.Delete(other);
             }
+        }
+
+        /// <summary>
+        /// An update downloaded in the last run (here a script that leaves a mark) starts at the next start in place
+        /// of the program, once.
+        /// </summary>
+        [Fact]
+        public void DownloadedUpdateStartsInPlaceOfTheProgram()
+        {
+            string update = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".exe");
+            OnProgramThread(() =>
+            {
+                File.WriteAllText(update, "#!/bin/sh\ntouch \"$0.ran\"\n");
+                Process.Start("chmod", "+x " + update).WaitForExit();
+                Settings.Values = new SettingsValues { UpdateFilePath = update, UpdateFileNextRun = true };
+                Settings.Save();
+            });
+
+            Thread main = new Thread(() => typeof(Settings).Assembly.GetType("FacebookDiscovery.Program").GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null));
+            main.IsBackground = true;
+            main.SetApartmentState(ApartmentState.STA);
+            main.Start();
+            Assert.True(main.Join(15000), "the program started instead of the update");
+
+            WaitUntil(() => File.Exists(update + ".ran"), "the update to run");
+            OnProgramThread(() =>
+            {
+                Settings.Load();
+                Assert.False(Settings.Values.UpdateFileNextRun);
+            });
+            File.Delete(update);
+            File.Delete(update + ".ran");
         }
     }
 }
