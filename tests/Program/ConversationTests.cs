@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Windows.Forms;
 using FacebookDiscovery.Facebook;
 using FacebookDiscovery.Facebook.Messages;
 using FacebookDiscovery.IMWindows;
@@ -66,6 +67,8 @@ namespace FacebookDiscovery.Tests.Program
                 Click(list, 1, 2);
                 Assert.Same(window, IMWindowManager.Windows.Single());
                 Assert.True(window.Visible);
+                // The bold name line made while the window was hidden stays bold once it shows.
+                Assert.Contains(@"\b Bob (", Field<RichTextBox>(window, "txtHistory").Rtf);
             });
         }
 

@@ -309,11 +309,15 @@ namespace FacebookDiscovery.IMWindows
 			// Called once now because Resize does not fire until the size changes.
 			IMWindow_Resize(this, new EventArgs());
 
-			// Request an AlreadyAddedHistory. The reply comes on a worker thread: the handle is made
-			// first, so that InvokeRequired brings it to this window's thread.
+			// The window's handle, then the history box's, are made now: a history reply (it comes
+			// on a worker thread) then reaches this window's thread through InvokeRequired, and Mono
+			// keeps the formatting of messages added while the window is still hidden.
+			CreateHandle();
+			IntPtr historyHandle = txtHistory.Handle;
+
+			// Request an AlreadyAddedHistory
 			if (Settings.Values.MessageHistory)
 			{
-				CreateHandle();
 				Client.Messages.GetMessageHistoryAsync(Contact);
 			}
 
