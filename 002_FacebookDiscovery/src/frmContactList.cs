@@ -1390,6 +1390,7 @@ namespace FacebookDiscovery
                 LogOut();
             }
 
+            trayMenu.Visible = false;
             System.Windows.Forms.Application.Exit();
         }
 
