@@ -234,7 +234,7 @@ namespace FacebookDiscovery.Forms
 
             // Remaining width to the right cap, reduced again below by the button width so text
             // ellipsises before the button.
-            label.Width = Width - label.X - Skin.tab_inactive_right.Width;
+            label.Width = X + Width - label.X - Skin.tab_inactive_right.Width;
 
             if (dButton != null)
             {
