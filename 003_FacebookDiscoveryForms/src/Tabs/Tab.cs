@@ -87,7 +87,8 @@ namespace FacebookDiscovery.Forms.Tabs
             if (_parent != null && _parent.SelectedTab == this)
                 return;
             _needsAttention = true;
-            Parent.Invalidate();
+            if (_parent != null)
+                Parent.Invalidate();
         }
 
         protected override void OnPaint(Graphics g)
