@@ -48,7 +48,10 @@ namespace FacebookDiscovery.Forms.Tabs
             _textBlock.Width = Width - TextLeftPadding - TextRightPadding;
             _textBlock.Height = Height - 2;
 
+            Font oldFont = _textBlock.Font;
             _textBlock.Font = new Font(Parent.Parent.Font.FontFamily, 9, FontStyle.Regular);
+            if (oldFont != null)
+                oldFont.Dispose();
             _textBlock.Foreground = TextColor;
             _textBlock.Draw(g);
         }
