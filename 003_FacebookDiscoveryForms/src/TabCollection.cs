@@ -66,9 +66,14 @@ namespace FacebookDiscovery.Forms
 
         public void Clear()
         {
-            // Tabs keep their TabParent and Click subscription after clearing, and the selection
-            // is not reset here.
+            // Tabs keep their TabParent after clearing; their Click subscription and the
+            // selection are cleared.
+            foreach (DiscoveryTab tab in _tabs)
+            {
+                tab.Click -= new DiscoveryTab.ClickHandler(_parent.Tab_Click);
+            }
             _tabs.Clear();
+            _parent.SelectedTab = null;
             _parent.Invalidate();
         }
 
@@ -89,7 +94,14 @@ namespace FacebookDiscovery.Forms
                 return;
             }
 
-            _tabs.Remove((DiscoveryTab)value);
+            DiscoveryTab tab = (DiscoveryTab)value;
+            _tabs.Remove(tab);
+            tab.Click -= new DiscoveryTab.ClickHandler(_parent.Tab_Click);
+            // A removed selected tab leaves nothing selected, so the next tab added is selected.
+            if (_parent.SelectedTab == tab)
+            {
+                _parent.SelectedTab = null;
+            }
             // Re-numbers so indexes stay contiguous, e.g. removing index 1 of 3 turns index 2 into
             // 1.
             this.UpdateTabIndexes();
@@ -105,7 +117,13 @@ namespace FacebookDiscovery.Forms
                 throw new NullReferenceException();
             }
 
+            DiscoveryTab tab = _tabs[index];
             _tabs.RemoveAt(index);
+            tab.Click -= new DiscoveryTab.ClickHandler(_parent.Tab_Click);
+            if (_parent.SelectedTab == tab)
+            {
+                _parent.SelectedTab = null;
+            }
             this.UpdateTabIndexes();
             _parent.Invalidate();
         }
