@@ -25,8 +25,10 @@ namespace FacebookDiscovery.Forms {
 			if (this.TopMostParent == null)
 				return;
 
-			g.DrawLine(new Pen(Color.FromArgb(20, TopMostParent.BackColor)), X, Y, X, Y + Height);
-			g.DrawLine(new Pen(Color.FromArgb(100, TopMostParent.BackColor)), X + 1, Y, X + 1, Y + Height);
+			using (Pen faint = new Pen(Color.FromArgb(20, TopMostParent.BackColor)))
+				g.DrawLine(faint, X, Y, X, Y + Height);
+			using (Pen strong = new Pen(Color.FromArgb(100, TopMostParent.BackColor)))
+				g.DrawLine(strong, X + 1, Y, X + 1, Y + Height);
 			base.OnPaint(g);
 		}
 	}
