@@ -246,23 +246,37 @@ namespace FacebookDiscovery.Forms
             // First the top-level window's back colour is painted, then a white overlay. The
             // overlay is weaker when selected or hovered (alpha 120) than at rest (190), so more
             // of the back colour shows through.
-            g.FillRectangle(new SolidBrush(_topParent.BackColor), ContactRectangle);
+            using (SolidBrush back = new SolidBrush(_topParent.BackColor))
+            {
+                g.FillRectangle(back, ContactRectangle);
+            }
 
             if (Parent.SelectedItem == this)
             {
-                g.FillRectangle(new SolidBrush(Color.FromArgb(120, 255, 255, 255)), ContactRectangle);
-                Pen p = new Pen(Color.FromArgb(200, _topParent.BackColor));
-                p.DashOffset = 2;
-                p.DashStyle = System.Drawing.Drawing2D.DashStyle.Dash;
-                g.DrawRectangle(p, 1, 0, ContactRectangle.Width - 2, ContactRectangle.Height - 1);
+                using (SolidBrush overlay = new SolidBrush(Color.FromArgb(120, 255, 255, 255)))
+                {
+                    g.FillRectangle(overlay, ContactRectangle);
+                }
+                using (Pen p = new Pen(Color.FromArgb(200, _topParent.BackColor)))
+                {
+                    p.DashOffset = 2;
+                    p.DashStyle = System.Drawing.Drawing2D.DashStyle.Dash;
+                    g.DrawRectangle(p, 1, 0, ContactRectangle.Width - 2, ContactRectangle.Height - 1);
+                }
             }
             else if (_mouseIn)
             {
-                g.FillRectangle(new SolidBrush(Color.FromArgb(120, 255, 255, 255)), ContactRectangle);
+                using (SolidBrush overlay = new SolidBrush(Color.FromArgb(120, 255, 255, 255)))
+                {
+                    g.FillRectangle(overlay, ContactRectangle);
+                }
             }
             else
             {
-                g.FillRectangle(new SolidBrush(Color.FromArgb(190, 255, 255, 255)), ContactRectangle);
+                using (SolidBrush overlay = new SolidBrush(Color.FromArgb(190, 255, 255, 255)))
+                {
+                    g.FillRectangle(overlay, ContactRectangle);
+                }
             }
 
             base.OnPaint(e);
