@@ -83,9 +83,12 @@ namespace FacebookDiscovery.Forms
             g.TextRenderingHint = TextBlock.RenderingHint;
             // An empty override falls back to the translated prompt; the 4-pixel insets keep text
             // off the frame edges.
-            TextRenderer.DrawText(g, string.IsNullOrEmpty(WhatsOnMindOverride) ? Language.T("Lang", "WhatsOnMind", "What's on your mind?") : WhatsOnMindOverride,
-                                  new Font(Parent.Font.FontFamily, 9), new Rectangle(X + 4, Y, Width - 8, Height), Color.FromArgb(200, 255, 255, 255),
-                                  TextFormatFlags.EndEllipsis | TextFormatFlags.SingleLine | TextFormatFlags.VerticalCenter);
+            using (Font font = new Font(Parent.Font.FontFamily, 9))
+            {
+                TextRenderer.DrawText(g, string.IsNullOrEmpty(WhatsOnMindOverride) ? Language.T("Lang", "WhatsOnMind", "What's on your mind?") : WhatsOnMindOverride,
+                                      font, new Rectangle(X + 4, Y, Width - 8, Height), Color.FromArgb(200, 255, 255, 255),
+                                      TextFormatFlags.EndEllipsis | TextFormatFlags.SingleLine | TextFormatFlags.VerticalCenter);
+            }
             g.TextRenderingHint = h;
         }
 
