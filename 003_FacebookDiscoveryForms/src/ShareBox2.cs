@@ -1,4 +1,5 @@
 using System.Drawing;
+using System.Drawing.Drawing2D;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System;
@@ -224,9 +225,8 @@ namespace FacebookDiscovery.Forms {
 		}
 
 		/// <summary>
-		/// The previous region is deleted before a new one is made. After a successful SetWindowRgn
-		/// call, the system owns the region, so deleting it afterwards is not done in the normal
-		/// flow.
+		/// After a successful SetWindowRgn call, the system owns the region and frees the one it
+		/// replaces, so only a region the call refused is deleted here.
 		/// </summary>
 		private void SetRound() {
 			// Before the handle exists there is no window to clip: OnHandleCreated applies the
@@ -234,12 +234,11 @@ namespace FacebookDiscovery.Forms {
 			// make a window that Mono never moves into the form.
 			if (!IsHandleCreated)
 				return;
-			if (_region != IntPtr.Zero) {
+			_region = CreateRoundRectRgn(0, 0, ClientRectangle.Width, ClientRectangle.Height, 4, 4);
+			if (SetWindowRgn(Handle, _region, false) == 0) {
 				DeleteObject(_region);
 				_region = IntPtr.Zero;
 			}
-			_region = CreateRoundRectRgn(0, 0, ClientRectangle.Width, ClientRectangle.Height, 4, 4);
-			SetWindowRgn(Handle, _region, false);
 		}
 
 		bool _useParentColors;
@@ -272,20 +271,29 @@ namespace FacebookDiscovery.Forms {
 				if (UseParentColors) {
 					// The second fill is opaque white, so it completely covers this parent-colour
 					// fill.
-					e.Graphics.FillRectangle(new SolidBrush(_topParent.BackColor), new Rectangle(0, 0, Width, Height));
-					e.Graphics.FillRectangle(new SolidBrush(Color.FromArgb(255, 255, 255, 255)), new Rectangle(0, 0, Width, Height));
+					using (SolidBrush back = new SolidBrush(_topParent.BackColor))
+						e.Graphics.FillRectangle(back, new Rectangle(0, 0, Width, Height));
+					using (SolidBrush white = new SolidBrush(Color.FromArgb(255, 255, 255, 255)))
+						e.Graphics.FillRectangle(white, new Rectangle(0, 0, Width, Height));
 					Pen p = parentColorBorder;
 					// Rounded outlines with radii 2, 3 and 4 are stacked to thicken and soften the
 					// corner border.
-					e.Graphics.DrawPath(p, RoundedRectangle.CreateRoundedRectanglePath(new Rectangle(0, 0, Width - 2, Height - 2), 2));
-					e.Graphics.DrawPath(p, RoundedRectangle.CreateRoundedRectanglePath(new Rectangle(0, 0, Width - 2, Height - 2), 3));
-					e.Graphics.DrawPath(p, RoundedRectangle.CreateRoundedRectanglePath(new Rectangle(0, 0, Width - 2, Height - 2), 4));
+					using (GraphicsPath path = RoundedRectangle.CreateRoundedRectanglePath(new Rectangle(0, 0, Width - 2, Height - 2), 2))
+						e.Graphics.DrawPath(p, path);
+					using (GraphicsPath path = RoundedRectangle.CreateRoundedRectanglePath(new Rectangle(0, 0, Width - 2, Height - 2), 3))
+						e.Graphics.DrawPath(p, path);
+					using (GraphicsPath path = RoundedRectangle.CreateRoundedRectanglePath(new Rectangle(0, 0, Width - 2, Height - 2), 4))
+						e.Graphics.DrawPath(p, path);
 				} else {
 					e.Graphics.FillRectangle(Brushes.White, new Rectangle(0, 0, Width, Height));
-					e.Graphics.DrawPath(ex_Border, RoundedRectangle.CreateRoundedRectanglePath(new Rectangle(0, 0, Width - 1, Height - 1), 1));
-					e.Graphics.DrawPath(ex_Border, RoundedRectangle.CreateRoundedRectanglePath(new Rectangle(0, 0, Width - 2, Height - 2), 2));
-					e.Graphics.DrawPath(ex_Border, RoundedRectangle.CreateRoundedRectanglePath(new Rectangle(0, 0, Width - 2, Height - 2), 3));
-					e.Graphics.DrawPath(ex_Border, RoundedRectangle.CreateRoundedRectanglePath(new Rectangle(0, 0, Width - 2, Height - 2), 4));
+					using (GraphicsPath path = RoundedRectangle.CreateRoundedRectanglePath(new Rectangle(0, 0, Width - 1, Height - 1), 1))
+						e.Graphics.DrawPath(ex_Border, path);
+					using (GraphicsPath path = RoundedRectangle.CreateRoundedRectanglePath(new Rectangle(0, 0, Width - 2, Height - 2), 2))
+						e.Graphics.DrawPath(ex_Border, path);
+					using (GraphicsPath path = RoundedRectangle.CreateRoundedRectanglePath(new Rectangle(0, 0, Width - 2, Height - 2), 3))
+						e.Graphics.DrawPath(ex_Border, path);
+					using (GraphicsPath path = RoundedRectangle.CreateRoundedRectanglePath(new Rectangle(0, 0, Width - 2, Height - 2), 4))
+						e.Graphics.DrawPath(ex_Border, path);
 				}
 			}
 			base.OnPaint(e);
