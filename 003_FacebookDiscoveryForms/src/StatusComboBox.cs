@@ -120,17 +120,19 @@ namespace FacebookDiscovery.Forms
 
         void ChangeProfileClick(object sender, EventArgs e)
         {
-            OpenFileDialog dlg = new OpenFileDialog();
-            dlg.Title = "Select a file";
-            dlg.Filter = "Image Files|*.jpg;*.gif;*.bmp;*.png;*.jpeg";
-            // Exactly one file is picked; the upload runs asynchronously and its progress comes
-            // back through the User events below.
-            dlg.Multiselect = false;
-            dlg.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.MyPictures);
-
-            if (dlg.ShowDialog() == DialogResult.OK)
+            using (OpenFileDialog dlg = new OpenFileDialog())
             {
-                User.ChangeProfilePictureAsync(dlg.FileName);
+                dlg.Title = "Select a file";
+                dlg.Filter = "Image Files|*.jpg;*.gif;*.bmp;*.png;*.jpeg";
+                // Exactly one file is picked; the upload runs asynchronously and its progress
+                // comes back through the User events below.
+                dlg.Multiselect = false;
+                dlg.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.MyPictures);
+
+                if (dlg.ShowDialog() == DialogResult.OK)
+                {
+                    User.ChangeProfilePictureAsync(dlg.FileName);
+                }
             }
         }
 
@@ -246,7 +248,11 @@ namespace FacebookDiscovery.Forms
             g.TextRenderingHint = TextBlock.RenderingHint;
             // Measured at 11 pt although the name is drawn at 10.5 pt below, which leaves some
             // slack in the width.
-            SizeF s = g.MeasureString(User.Name, new Font(Parent.Font.FontFamily, 11), new SizeF(Width, Height), sf);
+            SizeF s;
+            using (Font measureFont = new Font(Parent.Font.FontFamily, 11))
+            {
+                s = g.MeasureString(User.Name, measureFont, new SizeF(Width, Height), sf);
+            }
             // 22 px covers the dot and the glyph: a name 80 px wide gives a control 102 px wide.
             Width = (int)s.Width + 22;
 
@@ -276,7 +282,10 @@ namespace FacebookDiscovery.Forms
             }
 
             // A 6×6 dot centred vertically: with Height 24 it spans Y + 9 to Y + 15.
-            g.FillRectangle(new SolidBrush(dotColor), X + 5, Y + Height / 2 - 3, 6, 6);
+            using (SolidBrush dotBrush = new SolidBrush(dotColor))
+            {
+                g.FillRectangle(dotBrush, X + 5, Y + Height / 2 - 3, 6, 6);
+            }
 
             int blurRadius = 4;
             Font f = new Font(Parent.Font.FontFamily, 10.5F);
@@ -291,7 +300,10 @@ namespace FacebookDiscovery.Forms
                 {
                     for (int y = -blurRadius; y <= blurRadius; y++)
                     {
-                        g.DrawString(User.Name, f, new SolidBrush(Color.FromArgb(alpha, 0, 0, 0)), new RectangleF(X + 14 + x, Y + y, Width - 10, Height), sf);
+                        using (SolidBrush shadow = new SolidBrush(Color.FromArgb(alpha, 0, 0, 0)))
+                        {
+                            g.DrawString(User.Name, f, shadow, new RectangleF(X + 14 + x, Y + y, Width - 10, Height), sf);
+                        }
                     }
                 }
                 alpha++;
@@ -300,6 +312,8 @@ namespace FacebookDiscovery.Forms
 
             // The white text starts at X + 14, to the right of the dot.
             g.DrawString(User.Name, f, Brushes.White, new Rectangle(X + 14, Y, Width - 10, Height), sf);
+            f.Dispose();
+            sf.Dispose();
 
             // The glyph sits 10 px past the measured name and is centred vertically.
             g.DrawImage(Skin.ComboGlyph, X + (int)s.Width + 10, Y + Height / 2 - Skin.ComboGlyph.Height / 2, Skin.ComboGlyph.Width, (int)Skin.ComboGlyph.Height);
