@@ -1,4 +1,7 @@
 using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
 using FacebookDiscovery.Json;
 using Xunit;
 
@@ -51,6 +54,56 @@ namespace FacebookDiscovery.Tests.Facebook
             Assert.Equal(0L, JsonParser.GetLong(p.Items, "b"));
             long value;
             Assert.False(JsonParser.TryGetLong(p.Items, "missing", out value));
+        }
+
+        [Fact]
+        public void FractionsExponentsAndLargeNumbersKeepTheirValue()
+        {
+            JsonParser p = new JsonParser("{\"a\":1.5,\"b\":-2.5e3,\"c\":12345678901234567890,\"d\":42}");
+
+            Assert.Equal(1.5, p.Items["a"]);
+            Assert.Equal(-2500.0, p.Items["b"]);
+            Assert.Equal(12345678901234567890.0, p.Items["c"]);
+            Assert.Equal(42L, p.Items["d"]);
+        }
+
+        [Fact]
+        public void ArrayWithAnUnreadableElementEndsWithTheElementsBeforeIt()
+        {
+            Assert.Equal(new object[] { 1L }, ParseAnsweringMessageBoxes("[1, x, 2]").ArrayItems);
+            Assert.Equal(new object[] { 1L }, JsonParser.GetArray(ParseAnsweringMessageBoxes("{\"a\":[1, :]}").Items, "a"));
+        }
+
+        /// <summary>
+        /// Parses on a thread of its own whose message boxes are closed as they come, failing if the parse does not end.
+        /// </summary>
+        static JsonParser ParseAnsweringMessageBoxes(string code)
+        {
+            JsonParser parsed = null;
+            Thread thread = new Thread(() =>
+            {
+                using (System.Windows.Forms.Timer answerer = new System.Windows.Forms.Timer { Interval = 50 })
+                {
+                    answerer.Tick += delegate
+                    {
+                        foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToArray())
+                        {
+                            box.Close();
+                        }
+                    };
+                    answerer.Start();
+                    parsed = new JsonParser(code);
+                }
+            });
+            thread.IsBackground = true;
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            if (!thread.Join(10000))
+            {
+                thread.Abort();
+                Assert.Fail("the parse of " + code + " did not end");
+            }
+            return parsed;
         }
 
         [Fact]

@@ -158,7 +158,14 @@ namespace FacebookDiscovery.Json
                         objarray.Add(ParseObject(ref index));
                         break;
                     default:
-                        objarray.Add(ParseValue(ref index));
+                        int start = index;
+                        object value = ParseValue(ref index);
+                        if (index == start)
+                        {
+                            MessageBox.Show("Invalid array value at: " + index + "\r\n" + _code.Substring(index));
+                            return objarray;
+                        }
+                        objarray.Add(value);
                         break;
                 }
 
@@ -197,7 +204,7 @@ namespace FacebookDiscovery.Json
             return null;
         }
 
-        long ParseNumber(ref int i)
+        object ParseNumber(ref int i)
         {
             StringBuilder num = new StringBuilder();
             while (true)
@@ -211,8 +218,10 @@ namespace FacebookDiscovery.Json
                 break;
             }
             long value;
-            long.TryParse(num.ToString(), out value);
-            return value;
+            double real;
+            if (long.TryParse(num.ToString(), out value) || !double.TryParse(num.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out real))
+                return value;
+            return real;
         }
 
         bool ParseTrueFalse(ref int i)
