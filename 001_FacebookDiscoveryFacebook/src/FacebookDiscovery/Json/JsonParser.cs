@@ -253,7 +253,7 @@ namespace FacebookDiscovery.Json
             char ch = _code[i];
 
 
-            if (ch == '"')
+            if (ch == '"' || ch == '\'')
             {
                 while (true)
                 {
@@ -261,7 +261,7 @@ namespace FacebookDiscovery.Json
                     if (i >= _code.Length)
                         break;
 
-                    if (_code[i] == '"')
+                    if (_code[i] == ch)
                     {
                         i++;
                         break;
@@ -383,7 +383,7 @@ namespace FacebookDiscovery.Json
                     long error = GetLong(_items, "error");
                     if (error > 0)
                     {
-                        _errorMessage = string.Format("Facebook JSON error ({0}), Description: ",error) + (string)_items["errorDescription"] + "\r\n Summary: " + JsonParser.GetString(_items,"errorSummary");
+                        _errorMessage = string.Format("Facebook JSON error ({0}), Description: ",error) + JsonParser.GetString(_items, "errorDescription") + "\r\n Summary: " + JsonParser.GetString(_items,"errorSummary");
 
                         _errorCode = error;
                         return true;
@@ -405,10 +405,10 @@ namespace FacebookDiscovery.Json
         {
             if (resp == null || resp.ArrayItems == null) return string.Empty;
 
-            foreach (Dictionary<string, object> items in resp.ArrayItems)
+            foreach (object item in resp.ArrayItems)
             {
-
-                if (items.ContainsKey(key) && items[key] is string)
+                Dictionary<string, object> items = item as Dictionary<string, object>;
+                if (items != null && items.ContainsKey(key) && items[key] is string)
                 {
                     return items[key] as string;
                 }
