@@ -196,7 +196,7 @@ namespace FacebookDiscovery.Facebook
                                 string[] parts = s.Split(' ');
 
 
-                                string[] cookieparts = parts[0].Split('=');
+                                string[] cookieparts = parts[0].Split(new char[] { '=' }, 2);
 
                                 string name = cookieparts[0];
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using FacebookDiscovery.Facebook;
 using FacebookDiscovery.Facebook.Messages;
 using Xunit;
@@ -339,6 +340,38 @@ namespace FacebookDiscovery.Tests.Facebook
             }
 
             Assert.Equal(new[] { "lu" }, cookies.Cookies.Keys);
+        }
+
+        [Fact]
+        public void CookieHandlerKeepsEqualsSignsInValues()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            string address = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+            probe.Stop();
+            HttpListener server = new HttpListener();
+            server.Prefixes.Add(address);
+            server.Start();
+            try
+            {
+                server.BeginGetContext(result =>
+                {
+                    HttpListenerContext context = server.EndGetContext(result);
+                    context.Response.Headers.Add("Set-Cookie", "datr=YWJjZA==; expires=Tue, 01-Jan-2030 00:00:00 GMT; path=/");
+                    context.Response.Close();
+                }, null);
+                CookieHandler cookies = new CookieHandler();
+                using (HttpWebResponse response = (HttpWebResponse)WebRequest.Create(address).GetResponse())
+                {
+                    cookies.Parse(response);
+                }
+
+                Assert.Equal("YWJjZA==", cookies["datr"]);
+            }
+            finally
+            {
+                server.Close();
+            }
         }
     }
 
