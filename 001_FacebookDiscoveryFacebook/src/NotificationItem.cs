@@ -72,6 +72,8 @@ namespace FacebookDiscovery.Facebook
                 notification_id = SafeElementLong(element, "notification_id"),
                 sender_id = SafeElementString(element, "sender_id"),
                 recipient_id = SafeElementString(element, "recipient_id"),
+                created_time = Unix.Time.FromUnixTimestamp(SafeElementLong(element, "created_time"), true),
+                updated_time = Unix.Time.FromUnixTimestamp(SafeElementLong(element, "updated_time"), true),
                 title_text = SafeElementString(element, "title_text"),
                 body_text = SafeElementString(element, "body_text"),
                 href = SafeElementString(element, "href"),
