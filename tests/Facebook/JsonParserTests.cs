@@ -46,7 +46,7 @@ namespace FacebookDiscovery.Tests.Facebook
         }
 
         [Fact]
-        public void NumbersParseAsLongAndDecimalsAreLost()
+        public void GetLongReadsWholeNumbersOnly()
         {
             JsonParser p = new JsonParser("{\"a\":1234567890123,\"b\":1.5}");
 
