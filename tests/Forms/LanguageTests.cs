@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Windows.Forms;
 using FacebookDiscovery.Forms;
 using Xunit;
 
@@ -45,6 +46,31 @@ namespace FacebookDiscovery.Tests.Forms
         public void T_ReturnsDefaultWhenNoFileHasKey()
         {
             Assert.Equal("Cancel", Language.T("Lang", "btnCancel", "Cancel"));
+        }
+
+        [Fact]
+        public void LanguageChange_UpdatesLiveControlsButNotDisposedOnes()
+        {
+            Control[] disposed = Controls();
+            Control[] live = Controls();
+            foreach (Control control in disposed)
+                control.Dispose();
+
+            Language.File = "English.ini";
+
+            foreach (Control control in live)
+            {
+                Assert.Equal("Log in", control.Text);
+                control.Dispose();
+            }
+            foreach (Control control in disposed)
+                Assert.Equal("Anmelden ", control.Text);
+        }
+
+        private static Control[] Controls()
+        {
+            return new Control[] { new LCheckBox { Name = "btnLogin" }, new LButton { Name = "btnLogin" },
+                new LLabel { Name = "btnLogin" }, new LRadioButton { Name = "btnLogin" } };
         }
     }
 }

@@ -54,9 +54,15 @@ namespace System.Windows.Forms
         public LCheckBox()
         {
             this.ParentChanged += new EventHandler(LCheckBox_ParentChanged);
-            // The static event holds a reference to every instance, keeping disposed controls
-            // alive and updating them on each language change.
+            // The static event holds this instance until Dispose unsubscribes it.
             FacebookDiscovery.Forms.Language.LanguageChanged += new EventHandler(Language_LanguageChanged);
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+                FacebookDiscovery.Forms.Language.LanguageChanged -= new EventHandler(Language_LanguageChanged);
+            base.Dispose(disposing);
         }
 
         void Language_LanguageChanged(object sender, EventArgs e)
@@ -119,6 +125,13 @@ namespace System.Windows.Forms
             FacebookDiscovery.Forms.Language.LanguageChanged += new EventHandler(Language_LanguageChanged);
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+                FacebookDiscovery.Forms.Language.LanguageChanged -= new EventHandler(Language_LanguageChanged);
+            base.Dispose(disposing);
+        }
+
         void Language_LanguageChanged(object sender, EventArgs e)
         {
             this._updateText();
@@ -179,6 +192,13 @@ namespace System.Windows.Forms
         {
             this.ParentChanged += new EventHandler(LCheckBox_ParentChanged);
             FacebookDiscovery.Forms.Language.LanguageChanged += new EventHandler(Language_LanguageChanged);
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+                FacebookDiscovery.Forms.Language.LanguageChanged -= new EventHandler(Language_LanguageChanged);
+            base.Dispose(disposing);
         }
 
         void Language_LanguageChanged(object sender, EventArgs e)
@@ -245,6 +265,13 @@ namespace System.Windows.Forms
         {
             this.ParentChanged += new EventHandler(LCheckBox_ParentChanged);
             FacebookDiscovery.Forms.Language.LanguageChanged += new EventHandler(Language_LanguageChanged);
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+                FacebookDiscovery.Forms.Language.LanguageChanged -= new EventHandler(Language_LanguageChanged);
+            base.Dispose(disposing);
         }
 
         void Language_LanguageChanged(object sender, EventArgs e)
