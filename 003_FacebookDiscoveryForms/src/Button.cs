@@ -5,7 +5,7 @@ namespace FacebookDiscovery.Forms
 {
     /// <summary>
     /// Image-strip button. The strip holds four equal frames: Inactive, Hover, Pressed and NoFocus.
-    /// Each frame is Image.Width / 4 pixels wide.
+    /// Each frame is Image.Width / 4 pixels wide. Disabled has no frame of its own and draws NoFocus.
     /// </summary>
     public class Button : DiscoveryControl
     {
@@ -207,8 +207,9 @@ namespace FacebookDiscovery.Forms
                 return;
 
             Rectangle rectSrc;
-            // In an inactive window an idle button uses the fourth frame (index 3).
-            if (WindowInactiveFocused && ButtonState == State.Inactive)
+            // In an inactive window an idle button, and a disabled button anywhere, uses the fourth
+            // frame (index 3).
+            if ((WindowInactiveFocused && ButtonState == State.Inactive) || ButtonState == State.Disabled)
                 rectSrc = new Rectangle(Width * 3, 0, Width, Height);
             else
                 rectSrc = new Rectangle(Width * (int)ButtonState, 0, Width, Height);

@@ -80,5 +80,26 @@ namespace FacebookDiscovery.Tests.Forms
             Assert.Equal(Button.State.Disabled, _button.ButtonState);
             Assert.Equal(0, _clicks);
         }
+
+        [Fact]
+        public void DisabledButtonDrawsAFrameOfItsStrip()
+        {
+            // Frames Inactive, Hover, Pressed and NoFocus in red, green, blue and yellow.
+            Color[] frames = { Color.Red, Color.Lime, Color.Blue, Color.Yellow };
+            Bitmap strip = new Bitmap(40, 10);
+            using (Graphics g = Graphics.FromImage(strip))
+                for (int i = 0; i < frames.Length; i++)
+                    using (Brush brush = new SolidBrush(frames[i]))
+                        g.FillRectangle(brush, i * 10, 0, 10, 10);
+            Button button = new Button(_parent, strip);
+            button.Enabled = false;
+
+            using (Bitmap target = new Bitmap(10, 10))
+            {
+                using (Graphics g = Graphics.FromImage(target))
+                    button.PaintButton(g);
+                Assert.Equal(Color.Yellow.ToArgb(), target.GetPixel(5, 5).ToArgb());
+            }
+        }
     }
 }
