@@ -1,4 +1,8 @@
+using System;
 using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
 using System.Windows.Forms;
 using FacebookDiscovery.Facebook;
 using FacebookDiscovery.Forms.ContactListView;
@@ -8,6 +12,7 @@ namespace FacebookDiscovery.Tests.Forms
 {
     /// <summary>
     /// ContactListView's row order and filter, read back row by row through ContactListItemClicked.
+    /// A row draws its contact's picture.
     /// </summary>
     public class ContactListViewTests
     {
@@ -28,6 +33,15 @@ namespace FacebookDiscovery.Tests.Forms
                         return names;
                     names.Add(clicked.Name);
                 }
+            }
+
+            /// <summary>
+            /// Presses the mouse at y and returns the row it selected.
+            /// </summary>
+            public IContactListViewItem Press(int y)
+            {
+                OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, 5, y, 0));
+                return SelectedItem;
             }
         }
 
@@ -78,6 +92,54 @@ namespace FacebookDiscovery.Tests.Forms
 
             view.Filter = "";
             Assert.Equal(new[] { "Anna Berg", "Bert", "Jan Holm" }, view.Names());
+        }
+
+        [Fact]
+        public void Contact_SetToAnotherContactDrawsThatContactsPicture()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "rows-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            try
+            {
+                FacebookClient client = new FacebookClient("user@example.com", "secret", ContactStatus.Online, "key", 1);
+                Contact first = client.Contacts.Find(100);
+                first.Name = "Anna";
+                first.PicSquare = PictureFile(dir, Color.Red);
+                client.Contacts.ContactList.Add(first);
+                Contact second = client.Contacts.Find(101);
+                second.Name = "Bert";
+                second.PicSquare = PictureFile(dir, Color.Blue);
+                ProbeView view = new ProbeView();
+                view.ItemHeight = 32;
+                view.Parent = new Panel();
+                view.Bind(client);
+
+                IContactListViewItem item = view.Press(1);
+                item.Contact = second;
+
+                using (Bitmap target = new Bitmap(100, 32))
+                {
+                    using (Graphics g = Graphics.FromImage(target))
+                        item.Draw(g, 0, 0, 100, 32);
+                    Assert.Equal(Color.Blue.ToArgb(), target.GetPixel(10, 16).ToArgb());
+                }
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
+        private static string PictureFile(string dir, Color color)
+        {
+            string path = Path.Combine(dir, color.Name + ".png");
+            using (Bitmap bitmap = new Bitmap(10, 10))
+            {
+                using (Graphics g = Graphics.FromImage(bitmap))
+                    g.Clear(color);
+                bitmap.Save(path, ImageFormat.Png);
+            }
+            return path;
         }
     }
 }

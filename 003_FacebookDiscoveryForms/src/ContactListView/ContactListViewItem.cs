@@ -36,6 +36,8 @@ namespace FacebookDiscovery.Forms.ContactListView
 
                     if (contactPicture != null)
                         contactPicture.Parent = null;
+                    // The next contact gets a picture control of its own.
+                    contactPicture = null;
                 }
 
                 _contact = value;
@@ -43,8 +45,7 @@ namespace FacebookDiscovery.Forms.ContactListView
                 if (_contact != null)
                 {
                     _contact.PropertyChanged += _contact_PropertyChanged;
-                    // The picture control is built only once, from the first non-null contact; a
-                    // later contact reuses it.
+                    // The picture control is built from this contact's picture.
                     CreateContactPictureControl();
                     UpdateLook();
                 }
@@ -105,9 +106,15 @@ namespace FacebookDiscovery.Forms.ContactListView
             // The selected row gets a stronger tint (alpha 70) than the hovered row (alpha 45),
             // both in the container's back colour.
             if (_parent.SelectedItem == this)
-                g.FillRectangle(new System.Drawing.SolidBrush(Color.FromArgb(70, p.BackColor.R, p.BackColor.G, p.BackColor.B)), 1, y, width, height);
+            {
+                using (Brush brush = new System.Drawing.SolidBrush(Color.FromArgb(70, p.BackColor.R, p.BackColor.G, p.BackColor.B)))
+                    g.FillRectangle(brush, 1, y, width, height);
+            }
             else if (_parent.MouseInControl == this)
-                g.FillRectangle(new System.Drawing.SolidBrush(Color.FromArgb(45, p.BackColor.R, p.BackColor.G, p.BackColor.B)), 1, y, width, height);
+            {
+                using (Brush brush = new System.Drawing.SolidBrush(Color.FromArgb(45, p.BackColor.R, p.BackColor.G, p.BackColor.B)))
+                    g.FillRectangle(brush, 1, y, width, height);
+            }
 
             if (contactPicture.Visible)
             {
