@@ -122,18 +122,18 @@ namespace FacebookDiscovery.Forms {
 
 			Rectangle baseRect = new Rectangle(X, Y, Width, Height);
 
-			// This overrides RenderingHint, which was just set, so the static setting has no
-			// effect on drawing.
-			g.TextRenderingHint = System.Drawing.Text.TextRenderingHint.ClearTypeGridFit;
 			// Draws (2n+1)² offset copies at alpha 5, so overlaps near the glyphs build up a halo.
 			// For example, an amount of 2 gives 25 copies. The cost grows quadratically with the
 			// amount.
 			if (_glowAmount > 0) {
-				for (int x = -_glowAmount; x <= _glowAmount; x++)
-					for (int y = -_glowAmount; y <= _glowAmount; y++)
-						g.DrawString(this.Text, this.Font, new SolidBrush(Color.FromArgb(5, (int)_glowColor.R, (int)_glowColor.G, (int)_glowColor.B)), new Rectangle(baseRect.X + x, baseRect.Y + y, baseRect.Width, baseRect.Height), sf);
+				using (SolidBrush glowBrush = new SolidBrush(Color.FromArgb(5, (int)_glowColor.R, (int)_glowColor.G, (int)_glowColor.B)))
+					for (int x = -_glowAmount; x <= _glowAmount; x++)
+						for (int y = -_glowAmount; y <= _glowAmount; y++)
+							g.DrawString(this.Text, this.Font, glowBrush, new Rectangle(baseRect.X + x, baseRect.Y + y, baseRect.Width, baseRect.Height), sf);
 			}
-			g.DrawString(this.Text, this.Font, new SolidBrush(Foreground), baseRect, sf);
+			using (SolidBrush foregroundBrush = new SolidBrush(Foreground))
+				g.DrawString(this.Text, this.Font, foregroundBrush, baseRect, sf);
+			sf.Dispose();
 			g.TextRenderingHint = _oldHint;
 		}
 		/// <summary>
