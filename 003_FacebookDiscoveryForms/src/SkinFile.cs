@@ -24,9 +24,11 @@ namespace FacebookDiscovery.Forms
             switch (style)
             {
                 case BackgroundStyle.Tile:
-                    var brush = new System.Drawing.TextureBrush(image);
-                    brush.WrapMode = System.Drawing.Drawing2D.WrapMode.Tile;
-                    g.FillRectangle(brush, rect);
+                    using (var brush = new System.Drawing.TextureBrush(image))
+                    {
+                        brush.WrapMode = System.Drawing.Drawing2D.WrapMode.Tile;
+                        g.FillRectangle(brush, rect);
+                    }
                     break;
                 case BackgroundStyle.HorizontalStretch:
                     // The width stretches to the rectangle while the image keeps its own height.
@@ -36,22 +38,21 @@ namespace FacebookDiscovery.Forms
                     g.DrawImage(image, rect.X, rect.Y, image.Width, image.Height);
                     break;
                 case BackgroundStyle.TopCenter:
-                    // The centre position uses rect.Width only. With Width 300 and a 100 px image,
-                    // x is 100.
-                    g.DrawImage(image, rect.Width / 2 - (image.Width / 2), rect.Y, image.Width, image.Height);
+                    // With X 0, Width 300 and a 100 px image, x is 100.
+                    g.DrawImage(image, rect.X + rect.Width / 2 - (image.Width / 2), rect.Y, image.Width, image.Height);
                     break;
                 case BackgroundStyle.TopRight:
-                    g.DrawImage(image, rect.Width - image.Width, rect.Y, image.Width, image.Height);
+                    g.DrawImage(image, rect.Right - image.Width, rect.Y, image.Width, image.Height);
                     break;
                 case BackgroundStyle.BottomLeft:
-                    // Bottom positions are rect.Height minus the image height.
-                    g.DrawImage(image, rect.X, rect.Height - image.Height, image.Width, image.Height);
+                    // Bottom positions are rect.Bottom minus the image height.
+                    g.DrawImage(image, rect.X, rect.Bottom - image.Height, image.Width, image.Height);
                     break;
                 case BackgroundStyle.BottomRight:
-                    g.DrawImage(image, rect.Width - image.Width, rect.Height - image.Height, image.Width, image.Height);
+                    g.DrawImage(image, rect.Right - image.Width, rect.Bottom - image.Height, image.Width, image.Height);
                     break;
                 case BackgroundStyle.BottomCenter:
-                    g.DrawImage(image, rect.Width / 2 - (image.Width / 2), rect.Height - image.Height, image.Width, image.Height);
+                    g.DrawImage(image, rect.X + rect.Width / 2 - (image.Width / 2), rect.Bottom - image.Height, image.Width, image.Height);
                     break;
                 default:
                     throw new System.ArgumentOutOfRangeException("style");
