@@ -48,7 +48,7 @@ namespace FacebookDiscovery.Forms
 
         public void AddMessage(User user, Contact contact, FacebookChatMessage message, MessageEventArgs e)
         {
-            if (_addedMessages.ContainsKey(message.Time.Ticks))
+            if (_addedMessages.ContainsKey(message.ID))
                 return;
 
             if (message is SentMessage || message is Facebook.Messages.SendMessage)
@@ -152,7 +152,7 @@ namespace FacebookDiscovery.Forms
                 _lastMessageContainer.ScrollIntoView(false);
             }
 
-            _addedMessages.Add(message.Time.Ticks, _lastMessageContainer);
+            _addedMessages.Add(message.ID, _lastMessageContainer);
 
             _lastMessage = message;
         }
@@ -171,7 +171,8 @@ namespace FacebookDiscovery.Forms
             if (!text.Contains(" "))
                 return ConvertToEmoticon(text);
 
-            for (int i = 0; i < text.Length; i++)
+            parsedText = ConvertToEmoticon(text.Substring(0, text.IndexOf(' ')));
+            for (int i = text.IndexOf(' '); i < text.Length; i++)
             {
                 if (text[i] == ' ')
                 {
