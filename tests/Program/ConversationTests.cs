@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Windows.Forms;
 using FacebookDiscovery.Facebook;
@@ -127,6 +128,36 @@ namespace FacebookDiscovery.Tests.Program
 
                 Assert.Contains("nosuch is not a known command", MessageBoxes.Single());
                 Assert.Equal("/nosuch thing", atBob.Text);
+            });
+        }
+
+        /// <summary>
+        /// A message that comes while the window has lost the keyboard focus waits and flashes the window; taking the
+        /// focus back acknowledges it and stops the flashing, and a message that comes then is read at once.
+        /// </summary>
+        [Fact]
+        public void MessagesWaitOnlyWhileTheWindowHasNoFocus()
+        {
+            FacebookClient bob = Bob();
+
+            RunProgram("alice@example.com", "alice-pass", list =>
+            {
+                WaitForFriend(list);
+                Settings.Values.MessageAlert = false;
+                Click(list, 1, 2);
+                IMWindow window = IMWindowManager.Windows.Single();
+                Timer flash = Field<Timer>(window, "tmrFlash");
+
+                Call(window, "OnLostFocus", EventArgs.Empty);
+                new SendMessage(1001, 1002, "away", new long[0]).Send(bob);
+                Pump(() => History(window).Contains("away"), "the message while away");
+                Assert.True(flash.Enabled);
+
+                Call(window, "OnGotFocus", EventArgs.Empty);
+                Assert.False(flash.Enabled);
+                new SendMessage(1001, 1002, "back", new long[0]).Send(bob);
+                Pump(() => History(window).Contains("back"), "the message while focused");
+                Assert.False(flash.Enabled);
             });
         }
     }

@@ -336,12 +336,12 @@ namespace FacebookDiscovery.IMWindows
 
 		void IMWindow_LostFocus(object sender, EventArgs e)
 		{
-			IMWindow_Activated(sender, e);
+			IMWindow_Deactivate(sender, e);
 		}
 
 		void IMWindow_GotFocus(object sender, EventArgs e)
 		{
-			IMWindow_Deactivate(sender, e);
+			IMWindow_Activated(sender, e);
 		}
 
 		/// <summary>
