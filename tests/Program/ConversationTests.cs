@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using FacebookDiscovery.Facebook;
@@ -159,6 +160,45 @@ namespace FacebookDiscovery.Tests.Program
                 Pump(() => History(window).Contains("back"), "the message while focused");
                 Assert.False(flash.Enabled);
             });
+        }
+
+        /// <summary>
+        /// Two conversations with Bob saved on close, started at the same clock time on two days of one month,
+        /// are kept in two files.
+        /// </summary>
+        [Fact]
+        public void SavedConversationsOfTwoDaysAreBothKept()
+        {
+            string logs = Path.Combine(Path.GetTempPath(), "fbd-logs-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(logs);
+            Bob();
+
+            try
+            {
+                RunProgram("alice@example.com", "alice-pass", list =>
+                {
+                    WaitForFriend(list);
+                    Settings.Values.AutomaticMessageSave = true;
+                    Settings.Values.MessageLogDirectory = logs;
+                    foreach (int day in new[] { 1, 2 })
+                    {
+                        Click(list, 1, 2);
+                        IMWindow window = IMWindowManager.Windows.Single();
+                        typeof(IMWindow).GetField("ConversationStarted").SetValue(window, new DateTime(2026, 3, day, 15, 5, 0));
+                        Type(window, "day " + day);
+                        Pump(() => History(window).Contains("day " + day), "the message of day " + day);
+                        window.Close();
+                    }
+                });
+
+                string[] files = Directory.GetFiles(logs, "*.rtf", SearchOption.AllDirectories);
+                Assert.Equal(2, files.Length);
+                Assert.Contains(files, f => File.ReadAllText(f).Contains("day 1"));
+            }
+            finally
+            {
+                Directory.Delete(logs, true);
+            }
         }
     }
 }

@@ -934,9 +934,9 @@ namespace FacebookDiscovery.IMWindows
 		}
 
 		/// <summary>
-		/// The auto-save path is &lt;log dir&gt;\&lt;email&gt;\&lt;Month yyyy&gt;\&lt;name&gt; h.mm
-		/// tt.rtf, e.g. "Jane Doe 3.05 PM.rtf". Any failure is swallowed so closing the window is
-		/// never blocked.
+		/// The auto-save path is &lt;log dir&gt;\&lt;email&gt;\&lt;Month yyyy&gt;\&lt;name&gt; d Month
+		/// h.mm tt.rtf, e.g. "Jane Doe 14 March 3.05 PM.rtf". Any failure is swallowed so closing the
+		/// window is never blocked.
 		/// </summary>
 		private void IMWindow_FormClosed(object sender, FormClosedEventArgs e)
 		{
@@ -953,7 +953,7 @@ namespace FacebookDiscovery.IMWindows
 						Directory.CreateDirectory(path);
 					}
 
-					path = path + "\\" + ToFileName(Contact.Name) + ConversationStarted.ToString(" h.mm tt") + ".rtf";
+					path = path + "\\" + ToFileName(Contact.Name) + ConversationStarted.ToString(" d MMMM h.mm tt") + ".rtf";
 
 					txtHistory.SaveFile(path, RichTextBoxStreamType.RichText);
 				}
