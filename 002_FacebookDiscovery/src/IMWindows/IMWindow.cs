@@ -22,7 +22,7 @@ namespace FacebookDiscovery.IMWindows
 		[DllImport("user32.dll")]
 		private static extern bool FlashWindow(IntPtr hwnd,bool bInvert);
 		[DllImport("winmm.dll")]
-		public static extern bool PlaySound(byte[] data,IntPtr hMod,uint dwFlags);
+		public static extern bool PlaySound(IntPtr data,IntPtr hMod,uint dwFlags);
 		[DllImport("winmm.dll")]
 		public static extern int PlaySound(string lpszSoundName, int hModule,int dwFlags);
 		#endregion
@@ -2225,11 +2225,15 @@ namespace FacebookDiscovery.IMWindows
 			FlashWindow(this.Handle, true);
 		}
 
+		// The sound from memory that is playing, or has played last.
+		private static GCHandle _playingSound;
+
 		/// <summary>
 		/// Setting 0 plays the embedded pop sound and 1 the pling sound; any other value plays the
 		/// file at MessageReceivedSoundPath. Flags 7 are SND_ASYNC|SND_NODEFAULT|SND_MEMORY and
 		/// flags 3 are SND_ASYNC|SND_NODEFAULT. Errors are ignored so sound never blocks message
-		/// display.
+		/// display. An asynchronous sound from memory is read while it plays, so its buffer stays
+		/// pinned in _playingSound until the next sound from memory has replaced it.
 		/// </summary>
 		public static void PlayMessageWav()
 		{
@@ -2238,10 +2242,19 @@ namespace FacebookDiscovery.IMWindows
 				if ((Settings.Values.MessageReceivedSound == 0) || (Settings.Values.MessageReceivedSound == 1))
 				{
 					string NameSpace = Assembly.GetExecutingAssembly().GetName().Name.ToString();
-					Stream Audio = Assembly.GetExecutingAssembly().GetManifestResourceStream(NameSpace + ((Settings.Values.MessageReceivedSound == 0) ? ".Resources.pop.wav" : ".Resources.pling.wav"));
-					byte[] data = new byte[Audio.Length];
-					Audio.Read(data, 0, (int)Audio.Length);
-					IMWindow.PlaySound(data, IntPtr.Zero, 7);
+					byte[] data;
+					using (Stream Audio = Assembly.GetExecutingAssembly().GetManifestResourceStream(NameSpace + ((Settings.Values.MessageReceivedSound == 0) ? ".Resources.pop.wav" : ".Resources.pling.wav")))
+					{
+						data = new byte[Audio.Length];
+						Audio.Read(data, 0, (int)Audio.Length);
+					}
+					GCHandle previous = _playingSound;
+					_playingSound = GCHandle.Alloc(data, GCHandleType.Pinned);
+					IMWindow.PlaySound(_playingSound.AddrOfPinnedObject(), IntPtr.Zero, 7);
+					if (previous.IsAllocated)
+					{
+						previous.Free();
+					}
 				}
 				else
 				{
