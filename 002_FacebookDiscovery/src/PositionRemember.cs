@@ -181,12 +181,14 @@ namespace FacebookDiscovery
                 return;
             WindowPositionDataCache p = WindowPositionDataCache.Find(w.Name);
             // Bounds of a maximized window are not saved, so the last normal bounds are kept and
-            // only the flag changes.
+            // only the flag changes. A minimized window saves its normal-state bounds, not the
+            // icon's place and size.
             if (w.WindowState != FormWindowState.Maximized)
             {
-                p.Location = new Point(w.Left, w.Top);
-                p.Width = w.Width;
-                p.Height = w.Height;
+                Rectangle bounds = w.WindowState == FormWindowState.Minimized ? w.RestoreBounds : w.Bounds;
+                p.Location = bounds.Location;
+                p.Width = bounds.Width;
+                p.Height = bounds.Height;
                 p.Maximized = false;
             }
             else
