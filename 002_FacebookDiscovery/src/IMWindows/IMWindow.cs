@@ -71,6 +71,13 @@ namespace FacebookDiscovery.IMWindows
 				return;
 			}
 
+			// The labels are made later in the constructor, with the contact's current name and
+			// status.
+			if (this.statusLabel == null || this.nameLabel == null)
+			{
+				return;
+			}
+
 			this.statusLabel.Text = this.Contact.StatusMessage;
 			this.nameLabel.Text = this.Contact.Name;
 		}
@@ -1138,7 +1145,10 @@ namespace FacebookDiscovery.IMWindows
 					barCol = Color.FromArgb(255, 134, 152, 187);
 					break;
 			}
-			g.FillRectangle(new SolidBrush(barCol), Settings.Values.IMWindowDisplayPics ? 62 : 10, 11, 6, 6);
+			using (SolidBrush barBrush = new SolidBrush(barCol))
+			{
+				g.FillRectangle(barBrush, Settings.Values.IMWindowDisplayPics ? 62 : 10, 11, 6, 6);
+			}
 
 			// Drawing the wonderful rounded corners and text entry box
 			if (txtInput.Visible)
@@ -1422,8 +1432,9 @@ namespace FacebookDiscovery.IMWindows
 
 			string dateTime = String.Format("{0} ({1:t} on {1:d})", FromName, Message.Time);
 
-			// Wipe out the array if something arbitrary was done
-			if ((LastHistoryMessageSent && (Message.To != Client.User.ID)) || (LastHistoryMessageReceived && (Message.To != Client.User.ID)))
+			// The flags are cleared when the direction changes, so consecutive messages of one side
+			// are grouped under one header.
+			if ((LastHistoryMessageSent && (Message.To == Client.User.ID)) || (LastHistoryMessageReceived && (Message.To != Client.User.ID)))
 			{
 				LastHistoryMessageReceived = false;
 				LastHistoryMessageSent = false;
@@ -2067,7 +2078,6 @@ namespace FacebookDiscovery.IMWindows
 								commandAttempt = commandAttempt.Substring(1);
 
 								MessageBox.Show(this, string.Format("{0} is not a known command.\r\n\r\nTo start a message with a forward slash type '//'.", commandAttempt), "FacebookDiscovery", MessageBoxButtons.OK, MessageBoxIcon.Error);
-								txtInput.Text = txtInput.Text.Substring(0, txtInput.Text.Length - 1);
 								txtInput.SelectAll();
 							}
 						}
@@ -2098,7 +2108,10 @@ namespace FacebookDiscovery.IMWindows
 
 				SendUserTyping();
 			}
-			catch { }
+			catch (Exception ex)
+			{
+				MessageBox.Show(this, ex.Message, "FacebookDiscovery", MessageBoxButtons.OK, MessageBoxIcon.Error);
+			}
 		}
 		#endregion
 
