@@ -2078,6 +2078,7 @@ namespace FacebookDiscovery.IMWindows
 								commandAttempt = commandAttempt.Substring(1);
 
 								MessageBox.Show(this, string.Format("{0} is not a known command.\r\n\r\nTo start a message with a forward slash type '//'.", commandAttempt), "FacebookDiscovery", MessageBoxButtons.OK, MessageBoxIcon.Error);
+								txtInput.Text = txtInput.Text.Substring(0, txtInput.Text.Length - 1);
 								txtInput.SelectAll();
 							}
 						}
