@@ -122,7 +122,16 @@ namespace FacebookDiscovery
 
 		private void _client_LoggedOut()
 		{
-			Close();
+			// LoggedOut can be raised off the UI thread; BeginInvoke re-enters on it without
+			// blocking the caller.
+			if (base.InvokeRequired)
+			{
+				BeginInvoke(new ParameterlessEventHandler(_client_LoggedOut));
+			}
+			else
+			{
+				Close();
+			}
 		}
 
 		private void frmContactListManager_FormClosed(object sender, FormClosedEventArgs e)

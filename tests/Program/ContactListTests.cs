@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 using FacebookDiscovery.Facebook;
@@ -91,6 +92,56 @@ namespace FacebookDiscovery.Tests.Program
                 Pump(() => { lock (atBob) return atBob.Count > 0; }, "the notification at Bob");
                 Assert.Equal("Alice Archer posted: Lunch at noon?", atBob.Single());
                 Assert.Equal("Lunch at noon?", box.WhatsOnMindOverride);
+            });
+        }
+
+        /// <summary>
+        /// The open friend manager (listing an old friend, 1099, from the contact cache) closes when the server signs
+        /// Alice out, though LoggedOut comes on the client's channel thread (here a thread of the test's).
+        /// </summary>
+        [Fact]
+        public void FriendManagerClosesWhenTheServerSignsOutOffTheProgramsThread()
+        {
+            ContactCacheContainer lastTime = new ContactCacheContainer { IsFirstTimeList = false };
+            lastTime.Contacts.Add(new ContactCacheItem(1099) { Name = "Old Friend", LastSeen = new DateTime(2020, 1, 2) });
+
+            RunProgram("alice@example.com", "alice-pass", list =>
+            {
+                Pump(() => list.Client != null && list.Client.LoginStatus == ELogInProgress.SignInComplete && Cache.Contacts.ContactList.Any(c => c.ID == 1099), "the sign-in and the cached friends");
+                Call(list, "contactListManagerToolStripMenuItem_Click", list, EventArgs.Empty);
+                frmContactListManager manager = Application.OpenForms.OfType<frmContactListManager>().Single();
+                Exception offThread = null;
+                Thread channel = new Thread(() =>
+                {
+                    try
+                    {
+                        Call(list.Client, "OnForcedLogOut");
+                    }
+                    catch (Exception ex)
+                    {
+                        offThread = ex;
+                    }
+                });
+                // As under a debugger: a handle touched off its own thread throws.
+                bool check = Control.CheckForIllegalCrossThreadCalls;
+                Control.CheckForIllegalCrossThreadCalls = true;
+                try
+                {
+                    channel.Start();
+                    Pump(() => !channel.IsAlive, "LoggedOut raised");
+                }
+                finally
+                {
+                    Control.CheckForIllegalCrossThreadCalls = check;
+                }
+                Assert.Null(offThread);
+                Pump(() => manager.IsDisposed && list.Client == null, "the manager closed and Alice signed out");
+            }, () =>
+            {
+                using (StreamWriter file = new StreamWriter(Cache.Path + "\\1001.Contacts"))
+                {
+                    new XmlSerializer(typeof(ContactCacheContainer)).Serialize(file, lastTime);
+                }
             });
         }
 
