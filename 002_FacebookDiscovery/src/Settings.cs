@@ -5,6 +5,7 @@ using System.IO;
 using System.Xml.Serialization;
 using System.Collections.Generic;
 using System.Threading;
+using System.Windows.Forms;
 
 namespace FacebookDiscovery
 {
@@ -34,16 +35,16 @@ namespace FacebookDiscovery
             StreamReader reader = null;
             XmlSerializer serializer = null;
             // A missing or unreadable file is swallowed and Values keeps its field defaults. The
-            // reader is only closed on success, so a failed parse leaves the file handle to the
-            // finalizer.
+            // reader is closed on failure too.
             try
             {
-                reader = new StreamReader(Path);
-                serializer = new XmlSerializer(typeof(SettingsValues));
-                // On success this replaces the whole Values object, so references to the earlier
-                // instance stop seeing later changes.
-                Values = (SettingsValues)serializer.Deserialize(reader);
-                reader.Close();
+                using (reader = new StreamReader(Path))
+                {
+                    serializer = new XmlSerializer(typeof(SettingsValues));
+                    // On success this replaces the whole Values object, so references to the earlier
+                    // instance stop seeing later changes.
+                    Values = (SettingsValues)serializer.Deserialize(reader);
+                }
             }
             catch
             {
@@ -56,18 +57,20 @@ namespace FacebookDiscovery
             StreamWriter writer = null;
             XmlSerializer serializer = null;
 
-            // Failures are swallowed, so a failed write loses the changes silently. StreamWriter
+            // A failed write is reported, and the writer is closed on failure too. StreamWriter
             // truncates the file on open, so an error mid-serialize can leave a partial file that
             // the next Load rejects.
             try
             {
-                writer = new StreamWriter(Path);
-                serializer = new XmlSerializer(typeof(SettingsValues));
-                serializer.Serialize(writer, Values);
-                writer.Close();
+                using (writer = new StreamWriter(Path))
+                {
+                    serializer = new XmlSerializer(typeof(SettingsValues));
+                    serializer.Serialize(writer, Values);
+                }
             }
-            catch
+            catch (Exception ex)
             {
+                MessageBox.Show("Your settings could not be saved: " + ex.Message, "FacebookDiscovery", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
             }
         }
     }
