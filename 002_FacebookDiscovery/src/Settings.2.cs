@@ -64,10 +64,11 @@ namespace FacebookDiscovery
 
             try
             {
-                reader = new StreamReader(xmlPath);
-                formatter = new XmlSerializer(typeof(UpdateData));
-                data = (UpdateData)formatter.Deserialize(reader);
-                reader.Close();
+                using (reader = new StreamReader(xmlPath))
+                {
+                    formatter = new XmlSerializer(typeof(UpdateData));
+                    data = (UpdateData)formatter.Deserialize(reader);
+                }
 
                 if (!_downloadingUpdate && data != null)
                 {
@@ -76,7 +77,10 @@ namespace FacebookDiscovery
                     {
                         if (data.ForcedUpdate && !string.IsNullOrEmpty(data.ForcedUpdateUrl))
                         {
-                            Process.Start(data.ForcedUpdateUrl);
+                            // Only a web page is opened, so the downloaded data cannot name a program or command.
+                            Uri page;
+                            if (Uri.TryCreate(data.ForcedUpdateUrl, UriKind.Absolute, out page) && (page.Scheme == Uri.UriSchemeHttp || page.Scheme == Uri.UriSchemeHttps))
+                                Process.Start(page.AbsoluteUri);
                         }
                         else if ((Settings.Values.UpdateMethod == 0) && data.UpdateURL.EndsWith(".exe"))
                         {
