@@ -1,7 +1,9 @@
 using System;
+using System.ComponentModel;
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
+using System.Net;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -71,6 +73,28 @@ namespace FacebookDiscovery.Tests.Program
             {
                 File.Delete(other);
             }
+        }
+
+        /// <summary>
+        /// An update download that failed or was cancelled is not marked to start at the next start.
+        /// </summary>
+        [Fact]
+        public void FailedOrCancelledUpdateDownloadIsNotRunAtTheNextStart()
+        {
+            OnProgramThread(() =>
+            {
+                MethodInfo completed = typeof(Settings).Assembly.GetType("FacebookDiscovery.Updates").GetMethod("updateDownloader_DownloadFileCompleted", BindingFlags.NonPublic | BindingFlags.Static);
+                foreach (AsyncCompletedEventArgs outcome in new[] { new AsyncCompletedEventArgs(new WebException("404"), false, null), new AsyncCompletedEventArgs(null, true, null) })
+                {
+                    Settings.Values = new SettingsValues { UpdateFilePath = Path.Combine(Cache.Path, "update.exe"), UpdateFileNextRun = false };
+                    Settings.Save();
+
+                    completed.Invoke(null, new object[] { null, outcome });
+
+                    Settings.Load();
+                    Assert.False(Settings.Values.UpdateFileNextRun);
+                }
+            });
         }
 
         /// <summary>
