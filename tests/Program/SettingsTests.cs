@@ -76,6 +76,34 @@ namespace FacebookDiscovery.Tests.Program
         }
 
         /// <summary>
+        /// An alert skin chosen in the settings window is the one the window shows when it opens again.
+        /// </summary>
+        [Fact]
+        public void ChosenAlertSkinIsShownWhenTheSettingsWindowOpensAgain()
+        {
+            string skin = Path.Combine(FacebookDiscoverySkin.AlertSkinDirectory, "Night.fdas");
+            File.WriteAllText(skin, "<AlertSkin><Name>Night</Name></AlertSkin>");
+            try
+            {
+                RunProgram("alice@example.com", "alice-pass", list =>
+                {
+                    frmSettings settings = WindowManager.ShowSettings();
+                    settings.cbSkin.SelectedItem = "Night";
+                    Call(settings, "btnOk_Click", settings, EventArgs.Empty);
+
+                    Settings.Load();
+                    settings = WindowManager.ShowSettings();
+                    Assert.Equal("Night", settings.cbSkin.SelectedItem);
+                    settings.Close();
+                });
+            }
+            finally
+            {
+                File.Delete(skin);
+            }
+        }
+
+        /// <summary>
         /// An update download that failed or was cancelled is not marked to start at the next start.
         /// </summary>
         [Fact]
