@@ -717,6 +717,7 @@ namespace FacebookDiscovery
             this.AutomaticMessageSave.TabIndex = 3;
             this.AutomaticMessageSave.Text = "Automatically save messages";
             this.AutomaticMessageSave.UseVisualStyleBackColor = true;
+            this.AutomaticMessageSave.Click += new System.EventHandler(this.cbOption_Click);
             // 
             // cbMessageHistory
             // 
@@ -1103,10 +1104,12 @@ namespace FacebookDiscovery
             // and the list view on the left is the only page selector. With Left = 166 the visible
             // page starts at form x 174.
             settingsTab.Region = new Region(new Rectangle(8, 28, settingsTab.Width - 30, settingsTab.Height - 40));
-            e.Graphics.FillRectangle(new SolidBrush(Color.FromArgb(255, 255, 255, 255)), 4, 30, Width - 10, Height - 75);
+            using (SolidBrush white = new SolidBrush(Color.FromArgb(255, 255, 255, 255)))
+                e.Graphics.FillRectangle(white, 4, 30, Width - 10, Height - 75);
 
-            Pen pen = new Pen(new SolidBrush(Color.FromArgb(50, 0, 0, 0)));
-            e.Graphics.DrawLine(pen, new Point(settingsTab.Left + 2, 36), new Point(settingsTab.Left + 2, Height - 48));
+            using (SolidBrush line = new SolidBrush(Color.FromArgb(50, 0, 0, 0)))
+            using (Pen pen = new Pen(line))
+                e.Graphics.DrawLine(pen, new Point(settingsTab.Left + 2, 36), new Point(settingsTab.Left + 2, Height - 48));
             
         }
         #endregion
@@ -1419,6 +1422,7 @@ namespace FacebookDiscovery
             {
                 AutomaticMessageSaveDir.Text = fbd.SelectedPath;
             }
+            fbd.Dispose();
         }
 
         private void button4_Click(object sender, EventArgs e)
@@ -1434,6 +1438,7 @@ namespace FacebookDiscovery
                 // Choosing a file also selects the custom message sound.
                 sound_message_custom.Checked = true;
             }
+            ofd.Dispose();
 
 
         }
@@ -1452,6 +1457,7 @@ namespace FacebookDiscovery
                 // is.
                 AlertSound.Checked = true;
             }
+            ofd.Dispose();
 
         }
 
