@@ -1744,7 +1744,8 @@ namespace FacebookDiscovery
                 Icon = Resources.facebookdiscoveryicon;
                 trayMenu.Icon = Resources.facebookdiscoveryicon;
                 trayMenu.Text = "FacebookDiscovery";
-                goIntoAlertModeToolStripMenuItem.Image = Resources.facebookdiscoveryicon.ToBitmap();
+                // The item activates browser mode here, so it shows the browser mode icon.
+                goIntoAlertModeToolStripMenuItem.Image = Resources.browsermodeIcon.ToBitmap();
             }
             else
             {
