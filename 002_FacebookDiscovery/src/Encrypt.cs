@@ -29,8 +29,8 @@ namespace FacebookDiscovery
             byte[] DataToEncrypt = UTF8.GetBytes(Message);
             try
             {
-                ICryptoTransform Encryptor = TDESAlgorithm.CreateEncryptor();
-                Results = Encryptor.TransformFinalBlock(DataToEncrypt, 0, DataToEncrypt.Length);
+                using (ICryptoTransform Encryptor = TDESAlgorithm.CreateEncryptor())
+                    Results = Encryptor.TransformFinalBlock(DataToEncrypt, 0, DataToEncrypt.Length);
             }
             finally
             {
@@ -62,8 +62,8 @@ namespace FacebookDiscovery
             byte[] DataToDecrypt = Convert.FromBase64String(Message);
             try
             {
-                ICryptoTransform Decryptor = TDESAlgorithm.CreateDecryptor();
-                Results = Decryptor.TransformFinalBlock(DataToDecrypt, 0, DataToDecrypt.Length);
+                using (ICryptoTransform Decryptor = TDESAlgorithm.CreateDecryptor())
+                    Results = Decryptor.TransformFinalBlock(DataToDecrypt, 0, DataToDecrypt.Length);
             }
             finally
             {
