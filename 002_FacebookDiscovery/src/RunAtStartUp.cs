@@ -14,9 +14,10 @@ namespace FacebookDiscovery
 		/// </summary>
 		public static void Ensure()
 		{
+			RegistryKey Key = null;
 			try
 			{
-				RegistryKey Key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", true);
+				Key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", true);
 				if (Key.GetValue("FacebookDiscovery") != null)
 				{
 					// Quoted so a path containing spaces is read as one command.
@@ -24,6 +25,10 @@ namespace FacebookDiscovery
 				}
 			}
 			catch { }
+			finally
+			{
+				if (Key != null) Key.Close();
+			}
 		}
 
 		public static void Set(bool Start)
