@@ -63,8 +63,11 @@ namespace FacebookDiscovery
                         _alertSkinBrowser = null;
                     };
             }
-            // Opened modally over parent, so this call blocks until the browser closes.
-            _alertSkinBrowser.ShowDialog(parent);
+            // Opened modally over parent, so this call blocks until the browser closes. A closed
+            // modal window is only hidden, so it is disposed here.
+            frmAlertSkinBrowser browser = _alertSkinBrowser;
+            browser.ShowDialog(parent);
+            browser.Dispose();
         }
         public static void ShowAbout()
         {
