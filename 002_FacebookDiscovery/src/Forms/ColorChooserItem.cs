@@ -37,23 +37,27 @@ namespace FacebookDiscovery.Forms {
       // check if selected
       if ((_args.State & DrawItemState.Selected) != 0)  {
         // row background
-        G.FillRectangle(new SolidBrush(System.Drawing.SystemColors.ButtonFace), R);
+        using (SolidBrush face = new SolidBrush(System.Drawing.SystemColors.ButtonFace))
+          G.FillRectangle(face, R);
         // Width and height minus 1 keep the right and bottom edges of the outline inside the
         // bounds.
-        G.DrawRectangle(
-          new Pen(System.Drawing.SystemColors.Highlight), R.X, R.Y, R.Width - 1, R.Height - 1
-        );
+        using (Pen highlight = new Pen(System.Drawing.SystemColors.Highlight))
+          G.DrawRectangle(
+            highlight, R.X, R.Y, R.Width - 1, R.Height - 1
+          );
         
       }
       else if (Checked)
       {
-          G.DrawRectangle(
-          new Pen(System.Drawing.SystemColors.ButtonShadow), R.X, R.Y, R.Width - 1, R.Height - 1
-        );
+          using (Pen shadow = new Pen(System.Drawing.SystemColors.ButtonShadow))
+            G.DrawRectangle(
+            shadow, R.X, R.Y, R.Width - 1, R.Height - 1
+          );
       }
       else
       {
-          G.FillRectangle(new SolidBrush(System.Drawing.SystemColors.ButtonFace), R);
+          using (SolidBrush face = new SolidBrush(System.Drawing.SystemColors.ButtonFace))
+            G.FillRectangle(face, R);
       }
 
       // position the icon within the bounds of the item being drawn
@@ -61,16 +65,20 @@ namespace FacebookDiscovery.Forms {
       // Centres the swatch; in a 32-pixel-high item it starts 6 pixels down.
       int y = R.Y + ((R.Height - ICON_HEIGHT) / 2);
       // draw the icon
-      G.FillRectangle(
-        new SolidBrush(this.Color),
-        new Rectangle(x, y, ICON_WIDTH, ICON_HEIGHT)
-      );
+      using (SolidBrush swatch = new SolidBrush(this.Color))
+        G.FillRectangle(
+          swatch,
+          new Rectangle(x, y, ICON_WIDTH, ICON_HEIGHT)
+        );
       if (CustomColor)
       {
           // A white copy one pixel up and left sits behind the black text so the dots stay
           // readable on dark swatches.
-          G.DrawString("...", new Font("Verdana", 8f), Brushes.White, (float)R.X + 9, (float)R.Y + 11);
-          G.DrawString("...", new Font("Verdana", 8f), Brushes.Black, (float)R.X + 10, (float)R.Y + 12);
+          using (Font dots = new Font("Verdana", 8f))
+          {
+            G.DrawString("...", dots, Brushes.White, (float)R.X + 9, (float)R.Y + 11);
+            G.DrawString("...", dots, Brushes.Black, (float)R.X + 10, (float)R.Y + 12);
+          }
       }
     }
   }
