@@ -296,11 +296,11 @@ namespace FacebookDiscovery.Forms
             {
                 // Draws the name 81 times (offsets −4 to 4 on each axis) in near-transparent
                 // black, which builds up a soft shadow behind the white text.
-                for (int x = -blurRadius; x <= blurRadius; x++)
+                using (SolidBrush shadow = new SolidBrush(Color.FromArgb(alpha, 0, 0, 0)))
                 {
-                    for (int y = -blurRadius; y <= blurRadius; y++)
+                    for (int x = -blurRadius; x <= blurRadius; x++)
                     {
-                        using (SolidBrush shadow = new SolidBrush(Color.FromArgb(alpha, 0, 0, 0)))
+                        for (int y = -blurRadius; y <= blurRadius; y++)
                         {
                             g.DrawString(User.Name, f, shadow, new RectangleF(X + 14 + x, Y + y, Width - 10, Height), sf);
                         }
