@@ -4,7 +4,7 @@ namespace FacebookDiscovery.Facebook.Messages
 {
     public class ReceivedMessage : FacebookChatMessage
     {
-        internal ReceivedMessage(long to, long from, string messageText, long lngUnixTime, long messageID)
+        internal ReceivedMessage(long to, long from, string messageText, long unixTime, long messageID)
         {
             _text = messageText;
             _from = from;
@@ -12,7 +12,7 @@ namespace FacebookDiscovery.Facebook.Messages
             _id = messageID;
             // The second argument is passed as true; the timestamp is read as Unix seconds through
             // Time.FromUnixTimestamp.
-            _time = Unix.Time.FromUnixTimestamp(lngUnixTime, true); ;
+            _time = Unix.Time.FromUnixTimestamp(unixTime, true);
         }
     }
 }
