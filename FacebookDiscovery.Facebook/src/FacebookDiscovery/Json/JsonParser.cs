@@ -48,8 +48,7 @@ namespace FacebookDiscovery.Json
 
 
 
-            string Char = _code.Substring(index, 1);
-            switch (Char)
+            switch (_code.Substring(index, 1))
             {
                 case "{":
                     _items = ParseObject(ref index);
@@ -462,9 +461,7 @@ namespace FacebookDiscovery.Json
             {
                 if (o is bool)
                 {
-                    bool b = (bool)o;
-
-                    return b;
+                    return (bool)o;
                 }
             }
 
