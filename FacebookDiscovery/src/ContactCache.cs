@@ -54,10 +54,10 @@ namespace FacebookDiscovery
                 // stays empty or keeps its earlier contents.
                 sr = new StreamReader(Cache.Path + "\\" + client.User.ID + ".Contacts");
 
-                System.Xml.Serialization.XmlSerializer x = new System.Xml.Serialization.XmlSerializer(typeof(ContactCacheContainer));
-                ContactCacheContainer l = (ContactCacheContainer)x.Deserialize(sr);
-                if (l != null)
-                    _contactContainer = l;
+                System.Xml.Serialization.XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(typeof(ContactCacheContainer));
+                ContactCacheContainer loaded = (ContactCacheContainer)serializer.Deserialize(sr);
+                if (loaded != null)
+                    _contactContainer = loaded;
             }
             catch { }
             finally
@@ -72,19 +72,19 @@ namespace FacebookDiscovery
         /// </summary>
         public void Save(FacebookClient client)
         {
-            StreamWriter tws = null;
+            StreamWriter writer = null;
             try
             {
-                tws = new StreamWriter(Cache.Path + "\\" + client.User.ID + ".Contacts");
+                writer = new StreamWriter(Cache.Path + "\\" + client.User.ID + ".Contacts");
 
-                System.Xml.Serialization.XmlSerializer x = new System.Xml.Serialization.XmlSerializer(typeof(ContactCacheContainer));
-                x.Serialize(tws, _contactContainer);
+                System.Xml.Serialization.XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(typeof(ContactCacheContainer));
+                serializer.Serialize(writer, _contactContainer);
             }
             catch (Exception) { }
             finally
             {
-                if (tws != null)
-                    tws.Close();
+                if (writer != null)
+                    writer.Close();
             }
         }
         public void Clear()
