@@ -22,9 +22,9 @@ namespace FacebookDiscovery
             try
             {
                 sr = new StreamReader(file);
-                XmlSerializer x = new XmlSerializer(typeof(AlertSkin));
+                XmlSerializer serializer = new XmlSerializer(typeof(AlertSkin));
                 // With "as", a deserialized object of another type also gives null.
-                result = x.Deserialize(sr) as AlertSkin;
+                result = serializer.Deserialize(sr) as AlertSkin;
             }
             catch { }
             finally
