@@ -93,14 +93,14 @@ namespace FacebookDiscovery
         {
             return string.Format("{0},{1},{2}", c.R, c.G, c.B);
         }
-        private Color DeserializeColor(string ds)
+        private Color DeserializeColor(string rgb)
         {
             try
             {
                 // Expects "R,G,B" as written by SerializeColor, e.g. "1,84,160". A null string or
                 // fewer than three parts throws and yields Color.Empty; a part that fails to parse
                 // becomes 0.
-                string[] parts = ds.Split(new char[] { ',' });
+                string[] parts = rgb.Split(new char[] { ',' });
 
                 int r;
                 int.TryParse(parts[0], out r);
@@ -295,11 +295,11 @@ namespace FacebookDiscovery
                     return window;
                 }
             }
-            WindowPositionDataCache nwdc = new WindowPositionDataCache();
-            nwdc.Name = name;
-            Settings.Values.WindowPositionData.Add(nwdc);
+            WindowPositionDataCache entry = new WindowPositionDataCache();
+            entry.Name = name;
+            Settings.Values.WindowPositionData.Add(entry);
             Settings.Save();
-            return nwdc;
+            return entry;
         }
 
         public string Name;
