@@ -109,9 +109,6 @@ namespace FacebookDiscovery {
             if (!IsCommand(commandText))
                 return;
 
-            if (!IsCommand(commandText)) 
-                return;
-
             if (CommandRaised == null)
                 return;
 
