@@ -87,7 +87,7 @@ namespace FacebookDiscovery
 
                 // Manual start position is needed or Windows Forms ignores the assigned Left and
                 // Top.
-                if (p.Location.HasValue && p.Location.HasValue)
+                if (p.Location.HasValue)
                 {
                     w.StartPosition = FormStartPosition.Manual;
                     w.Left = p.Location.Value.X;
@@ -161,13 +161,13 @@ namespace FacebookDiscovery
             }
         }
 
-        static bool IsOnScreen(double x, double y)
+        static bool IsOnScreen(int x, int y)
         {
 
             Screen[] screens = Screen.AllScreens;
             foreach (Screen screen in screens)
             {
-                Point p = new Point((int)x, (int)y);
+                Point p = new Point(x, y);
                 if (screen.WorkingArea.Contains(p))
                     return true;
             }
