@@ -108,8 +108,7 @@ namespace FacebookDiscovery
             listView1.Items.Clear();
             foreach (TabPage tp in settingsTab.TabPages)
             {
-                ListViewItem oListItem1 = new ListViewItem();
-                listView1.Items.Add(tp.Text.ToString());
+                listView1.Items.Add(tp.Text);
             }
 
             // Handlers are attached only after the list is filled. Selecting item 0 then raises
@@ -1090,11 +1089,11 @@ namespace FacebookDiscovery
             base.OnPaint(e);
             Rectangle rect = new Rectangle(37, 26, 154, 300);
 
-            listView1.Left = (int)-30;
+            listView1.Left = -30;
             listView1.Width = 1000;
             listView1.Top = 10;
             settingsTab.Top = 15;
-            settingsTab.Left = (int)166;
+            settingsTab.Left = 166;
             settingsTab.Width = Width - settingsTab.Left;
             // The list view is shifted 30 px left and made 1000 px wide, then clipped to this
             // region, so only its item area shows. The region spans x 37..191 and y 26..326 in
