@@ -76,8 +76,8 @@ namespace FacebookDiscovery.Forms {
           // readable on dark swatches.
           using (Font dots = new Font("Verdana", 8f))
           {
-            G.DrawString("...", dots, Brushes.White, (float)R.X + 9, (float)R.Y + 11);
-            G.DrawString("...", dots, Brushes.Black, (float)R.X + 10, (float)R.Y + 12);
+            G.DrawString("...", dots, Brushes.White, R.X + 9, R.Y + 11);
+            G.DrawString("...", dots, Brushes.Black, R.X + 10, R.Y + 12);
           }
       }
     }
