@@ -58,9 +58,7 @@ namespace FacebookDiscovery
             UpdateData data = null;
             StreamReader reader = null;
             XmlSerializer formatter = null;
-            string xmlPath = null;
-
-            xmlPath = Cache.Path + "\\Update.xml";
+            string xmlPath = Cache.Path + "\\Update.xml";
 
             try
             {
