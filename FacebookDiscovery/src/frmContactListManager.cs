@@ -165,19 +165,19 @@ namespace FacebookDiscovery
 
 		private void frmContactListManager_Load(object sender, EventArgs e)
 		{
-			foreach (ContactCacheItem contactList in Cache.Contacts.ContactList)
+			foreach (ContactCacheItem cacheItem in Cache.Contacts.ContactList)
 			{
 				// Contacts without a cached name are left out, as the notify window does.
-				if (string.IsNullOrEmpty(contactList.Name))
+				if (string.IsNullOrEmpty(cacheItem.Name))
 				{
 					continue;
 				}
-				Contact contact = _client.Contacts.Find(contactList.ID);
+				Contact contact = _client.Contacts.Find(cacheItem.ID);
 				ListViewItem listViewItem = new ListViewItem();
-				listViewItem.Text = contactList.Name;
+				listViewItem.Text = cacheItem.Name;
 				// A NeverSeen stamp wins over live status; otherwise the client's status chooses
 				// between "Online now" and the cached time.
-				if (contactList.LastSeen == ContactCacheItem.NeverSeen)
+				if (cacheItem.LastSeen == ContactCacheItem.NeverSeen)
 				{
 					listViewItem.SubItems.Add("Never");
 				}
@@ -188,11 +188,11 @@ namespace FacebookDiscovery
 				else
 				{
 					// The "/" separators and the AM/PM marker follow the current culture.
-					listViewItem.SubItems.Add(contactList.LastSeen.ToString("MM/dd/yyyy h:mm tt"));
+					listViewItem.SubItems.Add(cacheItem.LastSeen.ToString("MM/dd/yyyy h:mm tt"));
 				}
 				// HasDeleted means the contact no longer keeps the user, shown as "No" under "Has
 				// you".
-				if (contactList.HasDeleted)
+				if (cacheItem.HasDeleted)
 				{
 					listViewItem.SubItems.Add("No");
 				}
@@ -201,7 +201,7 @@ namespace FacebookDiscovery
 					listViewItem.SubItems.Add("Yes");
 				}
 				// The view-profile button reads the cached item back from Tag.
-				listViewItem.Tag = contactList;
+				listViewItem.Tag = cacheItem;
 				listView1.Items.Add(listViewItem);
 			}
 			// An empty list closes the window; otherwise the first row is preselected so the
