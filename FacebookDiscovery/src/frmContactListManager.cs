@@ -220,7 +220,7 @@ namespace FacebookDiscovery
 
 		private void _updateButtons()
 		{
-			((FacebookDiscovery.Forms.Button)_viewProfileButton).Enabled = listView1.Items.Count > 0;
+			_viewProfileButton.Enabled = listView1.Items.Count > 0;
 		}
 	}
 }

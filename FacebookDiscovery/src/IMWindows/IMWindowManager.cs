@@ -55,7 +55,7 @@ namespace FacebookDiscovery.IMWindows
         public static IMWindow CreateIMWindow(Contact Contact)
         {
             // Returning the existing window keeps the list to one live window per contact.
-            IMWindow existing = FindIMWindow((ContactBase)Contact);
+            IMWindow existing = FindIMWindow(Contact);
             if (existing != null)
             {
                 return existing;
@@ -110,7 +110,7 @@ namespace FacebookDiscovery.IMWindows
             // While CloseAll is iterating the list, removing from it would break the foreach, so
             // it clears the list afterwards.
             if (!ClosingAll)
-                Windows.Remove((IMWindow)sender);
+                Windows.Remove(w);
         }
 
 
