@@ -121,13 +121,13 @@ namespace FacebookDiscovery
 			// The client outlives this window, so FormClosed removes this handler again; otherwise
 			// the client would keep a closed form reachable.
 			_client.LoggedOut += Client_LoggedOut;
-			base.FormClosed += frmDeleteNotification_FormClosed;
-			base.Paint += frmDeleteNotification_Paint;
+			base.FormClosed += frmContactListNotify_FormClosed;
+			base.Paint += frmContactListNotify_Paint;
 			LoadControls();
 			PositionRemember.CenterForm(this);
 		}
 
-		private void frmDeleteNotification_Paint(object sender, PaintEventArgs e)
+		private void frmContactListNotify_Paint(object sender, PaintEventArgs e)
 		{
 			e.Graphics.FillRectangle(Brushes.White, new Rectangle(5, 30, base.Width - 11, base.Height - 35));
 		}
@@ -195,7 +195,7 @@ namespace FacebookDiscovery
 			}
 		}
 
-		private void frmDeleteNotification_FormClosed(object sender, FormClosedEventArgs e)
+		private void frmContactListNotify_FormClosed(object sender, FormClosedEventArgs e)
 		{
 			if (_client != null)
 			{
