@@ -751,11 +751,11 @@ namespace FacebookDiscovery
                 List<long> cacheDeleted = new List<long>();
                 List<long> cacheAdded = new List<long>();
 
-                foreach (ContactCacheItem cacheCacheContactItem in Cache.Contacts.ContactList)
+                foreach (ContactCacheItem cacheItem in Cache.Contacts.ContactList)
                 {
-                    if (!_listContainsContactID(friends, cacheCacheContactItem.ID))
+                    if (!_listContainsContactID(friends, cacheItem.ID))
                     {
-                        cacheDeleted.Add(cacheCacheContactItem.ID);
+                        cacheDeleted.Add(cacheItem.ID);
                     }
                 }
 
@@ -826,12 +826,12 @@ namespace FacebookDiscovery
                 {
                     foreach (long deletedID in toBeNotifiedDeleted)
                     {
-                        frmContactListNotify ccln = new frmContactListNotify(Client, deletedID, frmContactListNotify.WindowType.Deleted);
+                        frmContactListNotify notifyWindow = new frmContactListNotify(Client, deletedID, frmContactListNotify.WindowType.Deleted);
                         // A notify window may already be disposed once its constructor returns.
                         // Only live windows are shown.
-                        if (!ccln.IsDisposed)
+                        if (!notifyWindow.IsDisposed)
                         {
-                            ccln.Show(this);
+                            notifyWindow.Show(this);
                         }
                     }
                 }
@@ -840,10 +840,10 @@ namespace FacebookDiscovery
                 {
                     foreach (long newID in toBeNotifiedNew)
                     {
-                        frmContactListNotify ccln = new frmContactListNotify(Client, newID, frmContactListNotify.WindowType.New);
-                        if (!ccln.IsDisposed)
+                        frmContactListNotify notifyWindow = new frmContactListNotify(Client, newID, frmContactListNotify.WindowType.New);
+                        if (!notifyWindow.IsDisposed)
                         {
-                            ccln.Show(this);
+                            notifyWindow.Show(this);
                         }
                     }
                 }
@@ -1832,13 +1832,13 @@ namespace FacebookDiscovery
                 {
                     ti = new ToolStripMenuItem(item.Name);
                     ti.Tag = item;
-                    ti.Click += new EventHandler(c_Click);
+                    ti.Click += new EventHandler(moveToItem_Click);
                     ti.Checked = item == contactListContextMenuFriendListItem;
                     moveToMenuItem.DropDownItems.Add(ti);
                 }
             }
         }
-        private void c_Click(object sender, EventArgs e)
+        private void moveToItem_Click(object sender, EventArgs e)
         {
             // A move needs the contact, its current list and InFriendList. The target list comes
             // from the clicked item's Tag.
