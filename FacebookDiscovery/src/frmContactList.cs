@@ -78,7 +78,7 @@ namespace FacebookDiscovery
             // its native handle now rather than on first use.
             _hidden.CreateControl();
             //make sure we have a handle
-            var temp = _hidden.Handle.ToString();
+            IntPtr hiddenHandle = _hidden.Handle;
 
             InnerFrame = false;
 
@@ -1740,7 +1740,6 @@ namespace FacebookDiscovery
         {
             if (!AlertMode)
             {
-                ComponentResourceManager resources = new ComponentResourceManager(typeof(frmContactList));
                 Icon = Resources.facebookdiscoveryicon;
                 trayMenu.Icon = Resources.facebookdiscoveryicon;
                 trayMenu.Text = "FacebookDiscovery";
