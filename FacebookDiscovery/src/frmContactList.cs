@@ -1020,9 +1020,9 @@ namespace FacebookDiscovery
 
         #region Contacts
         /// <summary>
-        /// Only these transitions produce an alert and a log entry. Online or OnlineMobile after
-        /// Offline means signed in, and Offline after Online or OnlineMobile means signed out. Here
-        /// OnlineMobile after Online is reported as idle, and Online after OnlineMobile as no
+        /// Only these transitions produce an alert and a log entry. Online or Idle after Offline
+        /// means signed in, and Offline after Online or Idle means signed out. Idle after Online
+        /// is reported as idle, and Online after Idle as no
         /// longer idle. Any other pair is ignored. The log entry is written whether or not the
         /// alert setting is on.
         /// </summary>
