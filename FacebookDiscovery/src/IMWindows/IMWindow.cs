@@ -322,7 +322,7 @@ namespace FacebookDiscovery.IMWindows
 			CreateHandle();
 			IntPtr historyHandle = txtHistory.Handle;
 
-			// Request an AlreadyAddedHistory
+			// Request the message history
 			if (Settings.Values.MessageHistory)
 			{
 				Client.Messages.GetMessageHistoryAsync(Contact);
@@ -660,9 +660,9 @@ namespace FacebookDiscovery.IMWindows
 			txtHistory.Clear();
 			txtHistory.FirstLine = true;
 
-			foreach (HistoryMessage LastHistoryMessage in messages)
+			foreach (HistoryMessage historyMessage in messages)
 			{
-				AddHistoryMessage(LastHistoryMessage);
+				AddHistoryMessage(historyMessage);
 			}
 
 			if (reappend)
@@ -1430,7 +1430,7 @@ namespace FacebookDiscovery.IMWindows
 				FromName = Client.User.FirstName;
 			}
 
-			string dateTime = String.Format("{0} ({1:t} on {1:d})", FromName, Message.Time);
+			string header = String.Format("{0} ({1:t} on {1:d})", FromName, Message.Time);
 
 			// The flags are cleared when the direction changes, so consecutive messages of one side
 			// are grouped under one header.
@@ -1455,7 +1455,7 @@ namespace FacebookDiscovery.IMWindows
 			{
 				if ((!LastHistoryMessageSent) || (Message.From != Client.User.ID))
 				{
-					txtHistory.AppendLine(dateTime, Color.DarkGray, new Font(Font.Name, 10f, FontStyle.Bold), 0);
+					txtHistory.AppendLine(header, Color.DarkGray, new Font(Font.Name, 10f, FontStyle.Bold), 0);
 				}
 			}
 
