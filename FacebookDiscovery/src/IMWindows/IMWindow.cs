@@ -1783,7 +1783,7 @@ namespace FacebookDiscovery.IMWindows
 		{
 			try
 			{
-				int error = 0;
+				int pairs = 0;
 				textBox.ReadOnly = false;
 				while (true)
 				{
@@ -1815,8 +1815,8 @@ namespace FacebookDiscovery.IMWindows
 						textBox.SelectedRtf = "";
 						textBox.Select(open, 1);
 						textBox.SelectedRtf = "";
-						error++;
-						if (error > 1000)
+						pairs++;
+						if (pairs > 1000)
 						{
 							break;
 						}
@@ -1837,7 +1837,7 @@ namespace FacebookDiscovery.IMWindows
 		{
 			try
 			{
-				int error = 0;
+				int pairs = 0;
 				textBox.ReadOnly = false;
 
 				while (true)
@@ -1872,8 +1872,8 @@ namespace FacebookDiscovery.IMWindows
 						textBox.SelectedRtf = "";
 						textBox.Select(open, 1);
 						textBox.SelectedRtf = "";
-						error++;
-						if (error > 1000)
+						pairs++;
+						if (pairs > 1000)
 						{
 							break;
 						}
@@ -1896,7 +1896,7 @@ namespace FacebookDiscovery.IMWindows
 		{
 			try
 			{
-				int error = 0;
+				int scanned = 0;
 				int i = start;
 				textBox.ReadOnly = false;
 
@@ -1919,8 +1919,8 @@ namespace FacebookDiscovery.IMWindows
 						}
 					}
 					i++;
-					error++;
-					if (error > 1000)
+					scanned++;
+					if (scanned > 1000)
 					{
 						break;
 					}
