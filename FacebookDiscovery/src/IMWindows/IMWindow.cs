@@ -90,8 +90,8 @@ namespace FacebookDiscovery.IMWindows
 		private Dictionary<long, Facebook.Messages.SendMessage> SentMessageList = new Dictionary<long,SendMessage>();
 		// A flag set to indicate that the conversation history has been addes
 		private bool AlreadyAddedHistory = false;
-		// A count of the messages created - prevents the removal of them all...
-		internal int CreatedMessageCount = 0;
+		// A count of the messages received - prevents the removal of them all...
+		internal int ReceivedMessageCount = 0;
 		// Two flags indicating whether the last message was received or sent
 		private bool LastWasReceived = false;
 		/// <summary>
@@ -638,10 +638,10 @@ namespace FacebookDiscovery.IMWindows
 			// that many of the newest history entries are dropped. For example, 10 history entries
 			// with 2 live messages keep the first 8. This relies on the newest entries being at
 			// the end of the list.
-			while ((CreatedMessageCount > 0) && (messages.Count > 0))
+			while ((ReceivedMessageCount > 0) && (messages.Count > 0))
 			{
 				messages.RemoveAt(messages.Count - 1);
-				CreatedMessageCount--;
+				ReceivedMessageCount--;
 			}
 
 			if (messages.Count == 0)
@@ -853,7 +853,7 @@ namespace FacebookDiscovery.IMWindows
 
 			// Counts every received message for the history trim above. The count is only ever
 			// reduced by that trim.
-			CreatedMessageCount++;
+			ReceivedMessageCount++;
 
 			AddReceivedMessage(message);
 
