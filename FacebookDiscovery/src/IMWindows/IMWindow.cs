@@ -2056,7 +2056,7 @@ namespace FacebookDiscovery.IMWindows
 					return;
 				}
 
-				if ((e.KeyCode == Keys.Return) || (e.KeyCode == Keys.Return))
+				if ((e.KeyCode == Keys.Return) || (e.KeyCode == Keys.Enter))
 				{
 					if (txtInput.Text.Length > 0)
 					{
