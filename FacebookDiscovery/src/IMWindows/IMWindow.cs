@@ -2255,7 +2255,7 @@ namespace FacebookDiscovery.IMWindows
 			{
 				if ((Settings.Values.MessageReceivedSound == 0) || (Settings.Values.MessageReceivedSound == 1))
 				{
-					string NameSpace = Assembly.GetExecutingAssembly().GetName().Name.ToString();
+					string NameSpace = Assembly.GetExecutingAssembly().GetName().Name;
 					byte[] data;
 					using (Stream Audio = Assembly.GetExecutingAssembly().GetManifestResourceStream(NameSpace + ((Settings.Values.MessageReceivedSound == 0) ? ".Resources.pop.wav" : ".Resources.pling.wav")))
 					{
