@@ -487,7 +487,7 @@ namespace FacebookDiscovery.IMWindows
 
 		void IMWindow_MouseDown(object sender, MouseEventArgs e)
 		{
-			if (IsInProfilePictureArea(e.Location))
+			if (IsInContactPictureArea(e.Location))
 			{
 				contextMenuStrip1.Show(PointToScreen(e.Location));
 			}
@@ -495,7 +495,7 @@ namespace FacebookDiscovery.IMWindows
 
 		void IMWindow_MouseMove(object sender, MouseEventArgs e)
 		{
-			if (IsInProfilePictureArea(e.Location))
+			if (IsInContactPictureArea(e.Location))
 			{
 				DiscoveryControl.SetGlobalMouseIn(contactPicture);
 			}
@@ -508,7 +508,7 @@ namespace FacebookDiscovery.IMWindows
 		/// <summary>
 		/// The right and bottom edges are exclusive. X 5 and width 50 cover 5 to 54.
 		/// </summary>
-		private bool IsInProfilePictureArea(Point point)
+		private bool IsInContactPictureArea(Point point)
 		{
 			return point.X >= contactPicture.X && point.Y >= contactPicture.Y && point.X < contactPicture.X + contactPicture.Width && point.Y < contactPicture.Y + contactPicture.Height;
 		}
