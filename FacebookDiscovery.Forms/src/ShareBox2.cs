@@ -32,7 +32,7 @@ namespace FacebookDiscovery.Forms {
 		private static extern bool DeleteObject(IntPtr hObject);
 
 		public delegate void ShareAvailableHandler(string share);
-		private ShareAvailableHandler ag;
+		private ShareAvailableHandler shareAvailable;
 		/// <summary>
 		/// Lock-free subscribe. A new combined delegate is built from the snapshot and stored only
 		/// if the field still holds that snapshot; otherwise it retries with the newer value, so
@@ -40,32 +40,32 @@ namespace FacebookDiscovery.Forms {
 		/// </summary>
 		public event ShareAvailableHandler ShareAvailable {
 			add {
-				ShareAvailableHandler handler2;
-				ShareAvailableHandler handler = ag;
+				ShareAvailableHandler snapshot;
+				ShareAvailableHandler handler = shareAvailable;
 				do {
-					handler2 = handler;
-					ShareAvailableHandler value2 = (ShareAvailableHandler)Delegate.Combine(handler2, value);
-					handler = Interlocked.CompareExchange<ShareAvailableHandler>(ref ag, value2, handler2);
-				} while (handler != handler2);
+					snapshot = handler;
+					ShareAvailableHandler combined = (ShareAvailableHandler)Delegate.Combine(snapshot, value);
+					handler = Interlocked.CompareExchange<ShareAvailableHandler>(ref shareAvailable, combined, snapshot);
+				} while (handler != snapshot);
 			}
 			// Same compare-and-swap retry as add. Removing a handler that was never added leaves
 			// the list unchanged.
 			remove {
-				ShareAvailableHandler handler2;
-				ShareAvailableHandler handler = ag;
+				ShareAvailableHandler snapshot;
+				ShareAvailableHandler handler = shareAvailable;
 				do {
-					handler2 = handler;
-					ShareAvailableHandler handler3 = (ShareAvailableHandler)Delegate.Remove(handler2, value);
-					handler = Interlocked.CompareExchange<ShareAvailableHandler>(ref ag, handler3, handler2);
-				} while (handler != handler2);
+					snapshot = handler;
+					ShareAvailableHandler remaining = (ShareAvailableHandler)Delegate.Remove(snapshot, value);
+					handler = Interlocked.CompareExchange<ShareAvailableHandler>(ref shareAvailable, remaining, snapshot);
+				} while (handler != snapshot);
 			}
 		}
 
 		private void OnShareAvailable(string share) {
 			// The null check is on the field itself, so a handler removed on another thread
 			// between check and call could still race.
-			if (ag != null) {
-				ag(share);
+			if (shareAvailable != null) {
+				shareAvailable(share);
 			}
 		}
 
