@@ -156,7 +156,7 @@ namespace FacebookDiscovery.Forms
                 // control.
                 if (_user != null)
                 {
-                    _user.PropertyChanged -= new PropertyChangedEventHandler(_contact_PropertyChanged);
+                    _user.PropertyChanged -= new PropertyChangedEventHandler(_user_PropertyChanged);
                     _user.ChangeProfilePictureFailed -= new User.ChangeProfilePictureFailedHandler(_user_ChangeProfilePictureFailed);
                     _user.ChangeProfilePictureStarted -= new ParameterlessEventHandler(_user_ChangeProfilePictureStarted);
                     _user.ChangeProfilePictureSucceeded -= new ParameterlessEventHandler(_user_ChangeProfilePictureSucceeded);
@@ -164,7 +164,7 @@ namespace FacebookDiscovery.Forms
                 _user = value;
                 if (_user != null)
                 {
-                    _user.PropertyChanged += new PropertyChangedEventHandler(_contact_PropertyChanged);
+                    _user.PropertyChanged += new PropertyChangedEventHandler(_user_PropertyChanged);
                     _user.ChangeProfilePictureFailed += new User.ChangeProfilePictureFailedHandler(_user_ChangeProfilePictureFailed);
                     _user.ChangeProfilePictureStarted += new ParameterlessEventHandler(_user_ChangeProfilePictureStarted);
                     _user.ChangeProfilePictureSucceeded += new ParameterlessEventHandler(_user_ChangeProfilePictureSucceeded);
@@ -217,7 +217,7 @@ namespace FacebookDiscovery.Forms
             ChangeProfilePictureMenuItem.Enabled = true;
         }
 
-        void _contact_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        void _user_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             // Only Status affects what is drawn, so other property changes are dropped before any
             // cross-thread post.
@@ -228,7 +228,7 @@ namespace FacebookDiscovery.Forms
 
             if (Parent.InvokeRequired)
             {
-                Parent.BeginInvoke(new PropertyChangedEventHandler(_contact_PropertyChanged), sender, e);
+                Parent.BeginInvoke(new PropertyChangedEventHandler(_user_PropertyChanged), sender, e);
                 return;
             }
 
