@@ -316,7 +316,7 @@ namespace FacebookDiscovery.Forms
             sf.Dispose();
 
             // The glyph sits 10 px past the measured name and is centred vertically.
-            g.DrawImage(Skin.ComboGlyph, X + (int)s.Width + 10, Y + Height / 2 - Skin.ComboGlyph.Height / 2, Skin.ComboGlyph.Width, (int)Skin.ComboGlyph.Height);
+            g.DrawImage(Skin.ComboGlyph, X + (int)s.Width + 10, Y + Height / 2 - Skin.ComboGlyph.Height / 2, Skin.ComboGlyph.Width, Skin.ComboGlyph.Height);
 
         }
     }

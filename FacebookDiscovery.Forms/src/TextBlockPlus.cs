@@ -126,7 +126,7 @@ namespace FacebookDiscovery.Forms {
 			// For example, an amount of 2 gives 25 copies. The cost grows quadratically with the
 			// amount.
 			if (_glowAmount > 0) {
-				using (SolidBrush glowBrush = new SolidBrush(Color.FromArgb(5, (int)_glowColor.R, (int)_glowColor.G, (int)_glowColor.B)))
+				using (SolidBrush glowBrush = new SolidBrush(Color.FromArgb(5, _glowColor.R, _glowColor.G, _glowColor.B)))
 					for (int x = -_glowAmount; x <= _glowAmount; x++)
 						for (int y = -_glowAmount; y <= _glowAmount; y++)
 							g.DrawString(this.Text, this.Font, glowBrush, new Rectangle(baseRect.X + x, baseRect.Y + y, baseRect.Width, baseRect.Height), sf);
