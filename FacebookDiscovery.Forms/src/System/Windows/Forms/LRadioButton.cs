@@ -121,7 +121,7 @@ namespace System.Windows.Forms
 
         public LButton()
         {
-            this.ParentChanged += new EventHandler(LCheckBox_ParentChanged);
+            this.ParentChanged += new EventHandler(LButton_ParentChanged);
             FacebookDiscovery.Forms.Language.LanguageChanged += new EventHandler(Language_LanguageChanged);
         }
 
@@ -137,7 +137,7 @@ namespace System.Windows.Forms
             this._updateText();
         }
 
-        void LCheckBox_ParentChanged(object sender, EventArgs e)
+        void LButton_ParentChanged(object sender, EventArgs e)
         {
             this._updateText();
         }
@@ -190,7 +190,7 @@ namespace System.Windows.Forms
 
         public LLabel()
         {
-            this.ParentChanged += new EventHandler(LCheckBox_ParentChanged);
+            this.ParentChanged += new EventHandler(LLabel_ParentChanged);
             FacebookDiscovery.Forms.Language.LanguageChanged += new EventHandler(Language_LanguageChanged);
         }
 
@@ -206,7 +206,7 @@ namespace System.Windows.Forms
             this._updateText();
         }
 
-        void LCheckBox_ParentChanged(object sender, EventArgs e)
+        void LLabel_ParentChanged(object sender, EventArgs e)
         {
             this._updateText();
         }
@@ -263,7 +263,7 @@ namespace System.Windows.Forms
 
         public LRadioButton()
         {
-            this.ParentChanged += new EventHandler(LCheckBox_ParentChanged);
+            this.ParentChanged += new EventHandler(LRadioButton_ParentChanged);
             FacebookDiscovery.Forms.Language.LanguageChanged += new EventHandler(Language_LanguageChanged);
         }
 
@@ -279,7 +279,7 @@ namespace System.Windows.Forms
             this._updateText();
         }
 
-        void LCheckBox_ParentChanged(object sender, EventArgs e)
+        void LRadioButton_ParentChanged(object sender, EventArgs e)
         {
             this._updateText();
         }
