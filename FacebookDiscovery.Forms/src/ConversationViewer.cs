@@ -250,7 +250,7 @@ namespace FacebookDiscovery.Forms
 
             HtmlElement _lastElement = _lastMessageContainer;
             HtmlElement _lastTextElement = _lastMessageTextContainer;
-            FacebookChatMessage _fcm = _lastMessage;
+            FacebookChatMessage _lastChatMessage = _lastMessage;
             _lastMessageContainer = null;
             _lastMessageTextContainer = null;
             _lastMessage = null;
@@ -265,7 +265,7 @@ namespace FacebookDiscovery.Forms
             if (_lastMessageContainer != null)
                 _lastMessageContainer.ScrollIntoView(false);
 
-            _lastMessage = _fcm;
+            _lastMessage = _lastChatMessage;
             _lastMessageContainer = _lastElement;
             _lastMessageTextContainer = _lastTextElement;
             ResumeLayout();

@@ -9,7 +9,7 @@ namespace FacebookDiscovery.Forms
     /// </summary>
     public class DiscoveryListView : ListView
     {
-        private ResizeParent rp;
+        private ResizeParent resizeParent;
 
         private bool ignorNextSetCursor = false;
 
@@ -18,12 +18,12 @@ namespace FacebookDiscovery.Forms
             base.OnParentChanged(e);
             // A new ResizeParent is built on every parent change, so it always tracks the current
             // parent.
-            rp = new ResizeParent(Parent);
+            resizeParent = new ResizeParent(Parent);
         }
 
         protected override void WndProc(ref Message m)
         {
-            if (rp != null && rp.WndProc(ref m))
+            if (resizeParent != null && resizeParent.WndProc(ref m))
             {
                 // block the message
                 m.Msg = 0;

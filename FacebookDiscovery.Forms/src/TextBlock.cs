@@ -123,7 +123,7 @@ namespace FacebookDiscovery.Forms
                 return;
             }
 
-            System.Drawing.Text.TextRenderingHint r = g.TextRenderingHint;
+            System.Drawing.Text.TextRenderingHint oldHint = g.TextRenderingHint;
             // The graphics hint is restored afterwards because the Graphics is shared with the
             // caller's other drawing.
             g.TextRenderingHint = RenderingHint;
@@ -131,7 +131,7 @@ namespace FacebookDiscovery.Forms
             Rectangle Rect = new Rectangle(this.X, this.Y, this.Width, this.Height);
 
             TextRenderer.DrawText(g, Text, _Font, Rect, this.Foreground, TextFormat);
-            g.TextRenderingHint = r;
+            g.TextRenderingHint = oldHint;
         }
 
 
