@@ -275,15 +275,14 @@ namespace FacebookDiscovery.Forms {
 						e.Graphics.FillRectangle(back, new Rectangle(0, 0, Width, Height));
 					using (SolidBrush white = new SolidBrush(Color.FromArgb(255, 255, 255, 255)))
 						e.Graphics.FillRectangle(white, new Rectangle(0, 0, Width, Height));
-					Pen p = parentColorBorder;
 					// Rounded outlines with radii 2, 3 and 4 are stacked to thicken and soften the
 					// corner border.
 					using (GraphicsPath path = RoundedRectangle.CreateRoundedRectanglePath(new Rectangle(0, 0, Width - 2, Height - 2), 2))
-						e.Graphics.DrawPath(p, path);
+						e.Graphics.DrawPath(parentColorBorder, path);
 					using (GraphicsPath path = RoundedRectangle.CreateRoundedRectanglePath(new Rectangle(0, 0, Width - 2, Height - 2), 3))
-						e.Graphics.DrawPath(p, path);
+						e.Graphics.DrawPath(parentColorBorder, path);
 					using (GraphicsPath path = RoundedRectangle.CreateRoundedRectanglePath(new Rectangle(0, 0, Width - 2, Height - 2), 4))
-						e.Graphics.DrawPath(p, path);
+						e.Graphics.DrawPath(parentColorBorder, path);
 				} else {
 					e.Graphics.FillRectangle(Brushes.White, new Rectangle(0, 0, Width, Height));
 					using (GraphicsPath path = RoundedRectangle.CreateRoundedRectanglePath(new Rectangle(0, 0, Width - 1, Height - 1), 1))
