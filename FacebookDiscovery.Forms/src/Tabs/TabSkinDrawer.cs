@@ -4,17 +4,17 @@ namespace FacebookDiscovery.Forms.Tabs
 {
     internal static class TabSkinDrawer
     {
-        static Rectangle leftSrc = new Rectangle(0, 0, 5, TabRect);
-        static Rectangle middleSrc = new Rectangle(TabRect, 0, TabRect, TabRect);
-        static Rectangle rightSrc = new Rectangle(3 * TabRect - TabRectTabLeftStuff, 0, TabRectTabLeftStuff, TabRect);
+        static Rectangle leftSrc = new Rectangle(0, 0, CapWidth, SliceSize);
+        static Rectangle middleSrc = new Rectangle(SliceSize, 0, SliceSize, SliceSize);
+        static Rectangle rightSrc = new Rectangle(3 * SliceSize - CapWidth, 0, CapWidth, SliceSize);
 
-        private const int TabRect = 25;
-        private const int TabRectTabLeftStuff = 5;
+        private const int SliceSize = 25;
+        private const int CapWidth = 5;
         public static void Draw(Graphics g, Tab.TabState state, int x, int y, int w, int h)
         {
-            Rectangle dstLeft = new Rectangle(x, y, TabRectTabLeftStuff, TabRect);
-            Rectangle dstMiddle = new Rectangle(x + TabRectTabLeftStuff, y, w - 2 * TabRectTabLeftStuff, TabRect);
-            Rectangle dstRight = new Rectangle(x + w - TabRectTabLeftStuff, y, TabRectTabLeftStuff, TabRect);
+            Rectangle dstLeft = new Rectangle(x, y, CapWidth, SliceSize);
+            Rectangle dstMiddle = new Rectangle(x + CapWidth, y, w - 2 * CapWidth, SliceSize);
+            Rectangle dstRight = new Rectangle(x + w - CapWidth, y, CapWidth, SliceSize);
 
 
             switch (state)
