@@ -34,24 +34,24 @@ namespace FacebookDiscovery.Forms
             set
             {
                 _ButtonToolTip = value;
-                if (dButton != null)
+                if (_button != null)
                 {
-                    dButton.ToolTipText = _ButtonToolTip;
+                    _button.ToolTipText = _ButtonToolTip;
                 }
             }
         }
 
-        private Button dButton = null;
+        private Button _button = null;
 
         public Image Button
         {
             get
             {
-                if (dButton == null)
+                if (_button == null)
                 {
                     return null;
                 }
-                return dButton.ButtonImage;
+                return _button.ButtonImage;
             }
             set
             {
@@ -69,19 +69,19 @@ namespace FacebookDiscovery.Forms
 
                 // Detaching the old button before replacing it keeps a stale button from staying
                 // on the parent and receiving clicks.
-                if (this.dButton != null)
+                if (this._button != null)
                 {
-                    dButton.Parent = null;
+                    _button.Parent = null;
                 }
-                this.dButton = null;
+                this._button = null;
                 if (value == null)
                 {
                     return;
                 }
-                dButton = new Button(_TabParent.Parent,value);
+                _button = new Button(_TabParent.Parent,value);
                 // Copies the tooltip that may have been set before the button existed.
-                dButton.ToolTipText = ButtonToolTip;
-                dButton.Click += new DiscoveryControl.ClickHandler(dButton_Click);
+                _button.ToolTipText = ButtonToolTip;
+                _button.Click += new DiscoveryControl.ClickHandler(_button_Click);
             }
         }
         DiscoveryTabControl _TabParent = null;
@@ -143,9 +143,9 @@ namespace FacebookDiscovery.Forms
             {
                 // When entering over the button's strip on the right edge, the tab is not
                 // highlighted so only the button reacts; a null event always highlights.
-                if (dButton != null) //check the button's click
+                if (_button != null) //check the button's click
                 {
-                    if (e.X > this.Width - dButton.Width)
+                    if (e.X > this.Width - _button.Width)
                     {
                         //don't do the highlight
                         return;
@@ -236,17 +236,17 @@ namespace FacebookDiscovery.Forms
             // ellipsises before the button.
             label.Width = X + Width - label.X - Skin.tab_inactive_right.Width;
 
-            if (dButton != null)
+            if (_button != null)
             {
                 // The button is laid out here, so it only moves when the strip repaints.
-                dButton.X = this.X + this.Width - dButton.Width;
-                dButton.Y = Y + Height / 2 - dButton.Height / 2;
-                label.Width -= dButton.Width;
+                _button.X = this.X + this.Width - _button.Width;
+                _button.Y = Y + Height / 2 - _button.Height / 2;
+                label.Width -= _button.Width;
             }
             label.Draw(g);
         }
 
-        void dButton_Click(MouseEventArgs e)
+        void _button_Click(MouseEventArgs e)
         {
             if (ButtonClick != null)
             {
