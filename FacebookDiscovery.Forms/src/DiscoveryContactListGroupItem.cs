@@ -72,7 +72,7 @@ namespace FacebookDiscovery.Forms
             DoubleClick += DiscoveryContactListGroupItem_DoubleClick;
 
             _expandContract = new Button(this, Skin.ContractButton);
-            _expandContract.Click += _expandToggle;
+            _expandContract.Click += expandContract_Click;
 
             _expandContract.Enabled = List.Online;
 
@@ -93,8 +93,8 @@ namespace FacebookDiscovery.Forms
 
         private void DiscoveryContactListGroupItem_DoubleClick(object sender, System.EventArgs e)
         {
-            // _expandToggle ignores its argument, so null is passed.
-            _expandToggle(null);
+            // expandContract_Click ignores its argument, so null is passed.
+            expandContract_Click(null);
         }
 
         private void groupOnlineToggle_ClickCheckChanged(DiscoveryControl sender)
@@ -141,7 +141,7 @@ namespace FacebookDiscovery.Forms
             base.OnClick(e);
         }
 
-        private void _expandToggle(MouseEventArgs e)
+        private void expandContract_Click(MouseEventArgs e)
         {
             Expanded = !Expanded;
         }
@@ -242,40 +242,40 @@ namespace FacebookDiscovery.Forms
 
             _expandContract.Y = Height / 2 - _expandContract.Height / 2;
 
-            Rectangle ContactRectangle = new Rectangle(1, 0, ClientRectangle.Width, ClientRectangle.Height);
+            Rectangle rowRectangle = new Rectangle(1, 0, ClientRectangle.Width, ClientRectangle.Height);
             // First the top-level window's back colour is painted, then a white overlay. The
             // overlay is weaker when selected or hovered (alpha 120) than at rest (190), so more
             // of the back colour shows through.
             using (SolidBrush back = new SolidBrush(_topParent.BackColor))
             {
-                g.FillRectangle(back, ContactRectangle);
+                g.FillRectangle(back, rowRectangle);
             }
 
             if (Parent.SelectedItem == this)
             {
                 using (SolidBrush overlay = new SolidBrush(Color.FromArgb(120, 255, 255, 255)))
                 {
-                    g.FillRectangle(overlay, ContactRectangle);
+                    g.FillRectangle(overlay, rowRectangle);
                 }
                 using (Pen p = new Pen(Color.FromArgb(200, _topParent.BackColor)))
                 {
                     p.DashOffset = 2;
                     p.DashStyle = System.Drawing.Drawing2D.DashStyle.Dash;
-                    g.DrawRectangle(p, 1, 0, ContactRectangle.Width - 2, ContactRectangle.Height - 1);
+                    g.DrawRectangle(p, 1, 0, rowRectangle.Width - 2, rowRectangle.Height - 1);
                 }
             }
             else if (_mouseIn)
             {
                 using (SolidBrush overlay = new SolidBrush(Color.FromArgb(120, 255, 255, 255)))
                 {
-                    g.FillRectangle(overlay, ContactRectangle);
+                    g.FillRectangle(overlay, rowRectangle);
                 }
             }
             else
             {
                 using (SolidBrush overlay = new SolidBrush(Color.FromArgb(190, 255, 255, 255)))
                 {
-                    g.FillRectangle(overlay, ContactRectangle);
+                    g.FillRectangle(overlay, rowRectangle);
                 }
             }
 
