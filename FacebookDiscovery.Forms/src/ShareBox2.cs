@@ -112,9 +112,9 @@ namespace FacebookDiscovery.Forms {
 		IntPtr _region;
 
 		#region Perimeter Brushes
-		private static Pen ex_Border = new Pen(Color.FromArgb(183, 183, 183), 1f);
-		private static Pen unex_Border = new Pen(Color.FromArgb(65, 65, 65));
-		private static Brush unex_Bg = new SolidBrush(Color.FromArgb(53, 53, 53));
+		private static Pen expandedBorder = new Pen(Color.FromArgb(183, 183, 183), 1f);
+		private static Pen collapsedBorder = new Pen(Color.FromArgb(65, 65, 65));
+		private static Brush collapsedBackground = new SolidBrush(Color.FromArgb(53, 53, 53));
 		private static Pen parentColorBorder = new Pen(Color.FromArgb(80, 0, 0, 0));
 		#endregion
 
@@ -286,13 +286,13 @@ namespace FacebookDiscovery.Forms {
 				} else {
 					e.Graphics.FillRectangle(Brushes.White, new Rectangle(0, 0, Width, Height));
 					using (GraphicsPath path = RoundedRectangle.CreateRoundedRectanglePath(new Rectangle(0, 0, Width - 1, Height - 1), 1))
-						e.Graphics.DrawPath(ex_Border, path);
+						e.Graphics.DrawPath(expandedBorder, path);
 					using (GraphicsPath path = RoundedRectangle.CreateRoundedRectanglePath(new Rectangle(0, 0, Width - 2, Height - 2), 2))
-						e.Graphics.DrawPath(ex_Border, path);
+						e.Graphics.DrawPath(expandedBorder, path);
 					using (GraphicsPath path = RoundedRectangle.CreateRoundedRectanglePath(new Rectangle(0, 0, Width - 2, Height - 2), 3))
-						e.Graphics.DrawPath(ex_Border, path);
+						e.Graphics.DrawPath(expandedBorder, path);
 					using (GraphicsPath path = RoundedRectangle.CreateRoundedRectanglePath(new Rectangle(0, 0, Width - 2, Height - 2), 4))
-						e.Graphics.DrawPath(ex_Border, path);
+						e.Graphics.DrawPath(expandedBorder, path);
 				}
 			}
 			base.OnPaint(e);
