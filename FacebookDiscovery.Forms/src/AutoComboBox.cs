@@ -35,13 +35,13 @@ namespace FacebookDiscovery.Forms
         /// True while Menu is open, so that hover enter and leave don't replace or hide the pressed
         /// image.
         /// </summary>
-        bool _dontReturnOnMouseLeave;
+        bool _menuOpen;
 
         private void _menu_Closed(object sender, ToolStripDropDownClosedEventArgs e)
         {
             // The menu has closed, so hover tracking resumes and the highlight is cleared until
             // the mouse enters again.
-            _dontReturnOnMouseLeave = false;
+            _menuOpen = false;
             Painter.Invisible = true;
             Invalidate();
         }
@@ -58,7 +58,7 @@ namespace FacebookDiscovery.Forms
         {
             base.OnMouseEnter(e);
 
-            if (_dontReturnOnMouseLeave)
+            if (_menuOpen)
             {
                 return;
             }
@@ -72,7 +72,7 @@ namespace FacebookDiscovery.Forms
         {
             base.OnMouseLeave(e);
 
-            if (_dontReturnOnMouseLeave)
+            if (_menuOpen)
             {
                 return;
             }
@@ -89,7 +89,7 @@ namespace FacebookDiscovery.Forms
 
             if (Menu != null)
             {
-                _dontReturnOnMouseLeave = true;
+                _menuOpen = true;
 
                 // The point is in the coordinates of Parent's container: with Parent.Left 100, X
                 // 10, Parent.Top 50, Y 20 and Height 24 it is (110, 94), the control's bottom-left
