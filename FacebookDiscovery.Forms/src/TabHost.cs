@@ -114,10 +114,10 @@ namespace FacebookDiscovery.Forms
             if (Width <= 0 || _tabs.Count <= 0)
                 return;
             int tabWidth = (Width - _tabs.Count * TabSpace) / _tabs.Count;
-            int tabs = _tabs.Count;
+            int visibleTabs = _tabs.Count;
             if (tabWidth < TabMinWidth)
             {
-                tabs = ((Width - _tabs.Count * TabSpace) / TabMinWidth);
+                visibleTabs = ((Width - _tabs.Count * TabSpace) / TabMinWidth);
                 tabWidth = TabMinWidth;
             }
             else if (tabWidth > TabMaxWidth)
@@ -127,7 +127,7 @@ namespace FacebookDiscovery.Forms
             for (int i = 0; i < _tabs.Count; i++)
             {
                 Tab tab = _tabs[i];
-                tab.Visible = i < tabs;
+                tab.Visible = i < visibleTabs;
                 tab.X = currentX;
                 tab.Y = Y;
                 tab.Width = tabWidth;
