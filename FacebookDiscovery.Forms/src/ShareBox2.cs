@@ -1,7 +1,6 @@
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Runtime.InteropServices;
-using System.Threading;
 using System;
 using System.Windows.Forms;
 using FacebookDiscovery.Forms.Properties;
@@ -32,40 +31,13 @@ namespace FacebookDiscovery.Forms {
 		private static extern bool DeleteObject(IntPtr hObject);
 
 		public delegate void ShareAvailableHandler(string share);
-		private ShareAvailableHandler shareAvailable;
-		/// <summary>
-		/// Lock-free subscribe. A new combined delegate is built from the snapshot and stored only
-		/// if the field still holds that snapshot; otherwise it retries with the newer value, so
-		/// concurrent adds are never lost.
-		/// </summary>
-		public event ShareAvailableHandler ShareAvailable {
-			add {
-				ShareAvailableHandler snapshot;
-				ShareAvailableHandler handler = shareAvailable;
-				do {
-					snapshot = handler;
-					ShareAvailableHandler combined = (ShareAvailableHandler)Delegate.Combine(snapshot, value);
-					handler = Interlocked.CompareExchange<ShareAvailableHandler>(ref shareAvailable, combined, snapshot);
-				} while (handler != snapshot);
-			}
-			// Same compare-and-swap retry as add. Removing a handler that was never added leaves
-			// the list unchanged.
-			remove {
-				ShareAvailableHandler snapshot;
-				ShareAvailableHandler handler = shareAvailable;
-				do {
-					snapshot = handler;
-					ShareAvailableHandler remaining = (ShareAvailableHandler)Delegate.Remove(snapshot, value);
-					handler = Interlocked.CompareExchange<ShareAvailableHandler>(ref shareAvailable, remaining, snapshot);
-				} while (handler != snapshot);
-			}
-		}
+		public event ShareAvailableHandler ShareAvailable;
 
 		private void OnShareAvailable(string share) {
-			// The null check is on the field itself, so a handler removed on another thread
+			// The null check is on the event's field itself, so a handler removed on another thread
 			// between check and call could still race.
-			if (shareAvailable != null) {
-				shareAvailable(share);
+			if (ShareAvailable != null) {
+				ShareAvailable(share);
 			}
 		}
 
