@@ -1568,7 +1568,7 @@ namespace FacebookDiscovery
         internal void UpdateContatItemSorting()
         {
             // A ContactSort of 0 means sort by status.
-            _contactListView.SortByStatus = ((Settings.Values.ContactSort == 0) ? true : false);
+            _contactListView.SortByStatus = Settings.Values.ContactSort == 0;
             _contactListView.SortItems();
         }
 
